@@ -6,7 +6,7 @@ using OPC.AutoWeighingSystem.Business.CustomModel;
 using OPC.AutoWeighingSystem.Business.Common.SystemManage;
 using OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemClass;
 using OPC.AutoWeighingSystem.Business.PropertyUI;
-using OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum;
+using static OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -86,6 +86,7 @@ namespace DeviceServiceEx
         private readonly object sync = new object();
         private readonly Dictionary<string, double> memory = new Dictionary<string, double>();
         private readonly Dictionary<string, OPCGroup> groups = new Dictionary<string, OPCGroup>();
+        private readonly List<OPCGroup> subscribed = new List<OPCGroup>();
 
         public OPCServer(DeviceService deviceService)
         {
@@ -102,13 +103,22 @@ namespace DeviceServiceEx
 
         public bool RemoveGroup(string groupName)
         {
-            lock (sync) return groups.Remove(groupName);
+            lock (sync)
+            {
+                if (!groups.TryGetValue(groupName, out OPCGroup group)) return false;
+                subscribed.Remove(group);
+                return groups.Remove(groupName);
+            }
         }
 
         public IOPCGroup CreateGroup(Channel<Group<Item>> channel, string groupName, ReceiveEvent.DataChangeEventHandler dataChange = null)
         {
             OPCGroup group = new OPCGroup(this, CopyDefinition(channel, groupName), dataChange);
-            lock (sync) groups[channel.Name + "_" + groupName] = group;
+            lock (sync)
+            {
+                groups[channel.Name + "_" + groupName] = group;
+                if (dataChange != null) subscribed.Add(group);
+            }
             return group;
         }
 
@@ -172,7 +182,7 @@ namespace DeviceServiceEx
             {
                 List<string> changed = values.Where(v => !memory.ContainsKey(v.Key) || memory[v.Key] != v.Value).Select(v => v.Key).ToList();
                 foreach (KeyValuePair<string, double> value in values) memory[value.Key] = value.Value;
-                foreach (OPCGroup group in groups.Values.Where(g => g.DataChange != null))
+                foreach (OPCGroup group in subscribed)
                 {
                     Item[] items = group.DeviceGroup.ListItems.Where(i => changed.Contains(i.ItemID)).Select(i => Result(i, memory[i.ItemID], true)).ToArray();
                     if (items.Length > 0) notifications.Add(() => group.DataChange(group.DeviceGroup.Name, group.DeviceGroup.TransactionID, items));
@@ -223,7 +233,11 @@ namespace DeviceServiceEx
 
         public void AsyncWrite(Item[] items, int transactionId)
         {
-            Task.Run(() => AsyncWriteComplete?.Invoke(server.Write(DeviceGroup, items), transactionId));
+            Task.Run(() =>
+            {
+                Item[] results = server.Write(DeviceGroup, items);
+                AsyncWriteComplete?.Invoke(results, transactionId);
+            });
         }
 
         public void ResetDeviceGroupValue()
