@@ -138,10 +138,12 @@ namespace Business.Tests
         }
 
         [Theory]
-        [InlineData(HighProcessTypeEnum.HighProcess)]
-        [InlineData(HighProcessTypeEnum.LowProcess)]
-        public void HandshakesRaiseTheirCompletions(HighProcessTypeEnum kind)
+        [InlineData(true)]
+        [InlineData(false)]
+        public void HandshakesRaiseTheirCompletions(bool high)
         {
+            // The enum is not a parameter: under Mono, xunit cannot read it from an assembly that refers to WPF.
+            HighProcessTypeEnum kind = high ? HighProcessTypeEnum.HighProcess : HighProcessTypeEnum.LowProcess;
             HighMixerStationEx station = Station(kind);
 
             station.ProcessStart();

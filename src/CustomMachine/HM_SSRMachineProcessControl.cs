@@ -560,9 +560,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 base.OnSystemLanguageChange(LanguageCode);
                 /*更新工艺叫料列表显示语言*/
                 var processLWordCode = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemClass.LoadDeviceXml.listWordCodeGroupModels.Where(gName => gName.GroupName == "ProcessConfigTable").FirstOrDefault<AutoScale.Model.XML.WordCodeGroupModel>();
-                // Only the low work order's steps are re-translated here. The displays are then
-                // rebuilt with the new language.
-                foreach (var processConfigModel in this.CurrentLowProcessWorkOrder.listProcessConfigModels)
+                // The high and low work orders' steps are re-translated here. The displays are
+                // then rebuilt with the new language.
+                foreach (var processConfigModel in this.CurrentProcessWorkOrder.listProcessConfigModels.Concat(this.CurrentLowProcessWorkOrder.listProcessConfigModels))
                 {
                     if (processLWordCode != null)
                     {

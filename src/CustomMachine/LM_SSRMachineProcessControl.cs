@@ -5,8 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using OPC.AutoWeighingSystem.Business.Common.SystemManage;
-using OPC.AutoWeighingSystem.Business.Common.SystemManage.Opc.Da;
-using OpcRcw.Da;
 using OPC.AutoWeighingSystem.Business.CustomModel;
 using OPC.AutoWeighingSystem.Business.CustomScale;
 using OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemClass;

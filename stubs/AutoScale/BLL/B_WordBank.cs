@@ -18,7 +18,7 @@ namespace AutoScale.BLL
                 words.Columns.Add("ControlName");
                 words.Columns.Add("ControlText");
                 DataTable table = DataFile.Table(dataSet, "WordBank", "FormName", "Language", "ControlName", "ControlText");
-                foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => (string)r["FormName"] == formName && (string)r["Language"] == CultureInfo.CurrentUICulture.Name))
+                foreach (DataRow row in table.Rows.Cast<DataRow>().Where(r => r["FormName"].ToString() == formName && r["Language"].ToString() == CultureInfo.CurrentUICulture.Name))
                 {
                     words.Rows.Add(row["ControlName"], row["ControlText"]);
                 }
