@@ -162,10 +162,11 @@ namespace Business.Tests
         public void PCControlResetClearsTheRequestsAndReportsItsMode(bool system)
         {
             HighMixerStationEx station = Station(HighProcessTypeEnum.HighProcess);
-            station.ProcessStart();
-            Assert.Equal("Start HighProcess", Next());
-            station.ProcessContinue();
-            Assert.Equal("Continue HighProcess", Next());
+            ManualResetEventSlim raised = new ManualResetEventSlim();
+            IOPCGroup device = server.CreateGroup(deviceService.ListItems[0], "HighPCMixerControlReset");
+            device.AsyncWriteComplete += (items, handle) => raised.Set();
+            device.AsyncWrite(device.DeviceGroup.ListItems.Select(i => new Item { ClientHandle = i.ClientHandle, Value = 1 }).ToArray(), 0);
+            Assert.True(raised.Wait(5000));
 
             station.PCControlReset(system);
 

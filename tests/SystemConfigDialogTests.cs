@@ -71,10 +71,10 @@ namespace Business.Tests
             typeof(frm_SystemConfig).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
         }
 
-        private static void Pump(Func<bool> done)
+        private static void Pump(Func<bool> done, int milliseconds = 5000)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (!done() && watch.ElapsedMilliseconds < 5000)
+            while (!done() && watch.ElapsedMilliseconds < milliseconds)
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
@@ -150,10 +150,11 @@ namespace Business.Tests
 
             Call("tsmiSave_Click", form, EventArgs.Empty);
 
-            Assert.Equal(2055, Controller("IOConfig_Main", 2));
-            Assert.Equal(125, Controller("IOConfig_Main", 1));
+            // The grid is read back once the write is done.
             Pump(() => Rows("dgvM")[1].Value == 20.55);
             Assert.Equal(20.55, Rows("dgvM")[1].Value);
+            Assert.Equal(2055, Controller("IOConfig_Main", 2));
+            Assert.Equal(125, Controller("IOConfig_Main", 1));
         }
 
         [Fact]
@@ -163,7 +164,7 @@ namespace Business.Tests
             Grid("dgvM").Rows[0].Cells["IOValueM"].Value = 3.9;
             Grid("dgvM").Rows[1].Cells["IOValueM"].Value = 50;
             string message = MessageShownBy(() => Call("tsmiSave_Click", form, EventArgs.Empty));
-
+            Pump(() => false, 300);
             Assert.Equal("Discharge delay (s): the value must lie in 4s-999s", message);
             Assert.Equal(1234, Controller("IOConfig_Main", 2));
         }
