@@ -19,6 +19,8 @@ namespace Business.Tests
 {
     /// <summary>
     /// The mixer stations over the example's device file, built as the process controls build theirs.
+    /// The mixer kind is no test parameter: under Mono, xunit cannot read the enum from an assembly
+    /// that refers to WPF, and drops the test.
     /// </summary>
     public class MixerStationTests
     {
@@ -97,28 +99,22 @@ namespace Business.Tests
             step.Condition = 1;
         }
 
-        [Fact]
-        public void ProcessWriteWritesTheHighStepScaledAndFloored()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void ProcessWriteWritesTheStepScaledAndFloored(bool high)
         {
-            HighMixerStationEx station = Station(HighProcessTypeEnum.HighProcess);
-            Step(live.CurrentProcessConfig);
+            HighProcessTypeEnum kind = high ? HighProcessTypeEnum.HighProcess : HighProcessTypeEnum.LowProcess;
+            HighMixerStationEx station = Station(kind);
+            Step(high ? live.CurrentProcessConfig : live.CurrentLowProcessConfig);
 
             station.ProcessWrite();
 
-            Assert.Equal("Write HighProcess", Next());
-            Assert.Equal(new Dictionary<string, double> { { "Type", 4 }, { "MixingTime", 123 }, { "Temperature", -13 }, { "Speed", 2 }, { "Condition", 1 } }, Memory("HighMixerProcessFormula"));
-        }
-
-        [Fact]
-        public void ProcessWriteWritesTheLowStepWithoutSpeed()
-        {
-            HighMixerStationEx station = Station(HighProcessTypeEnum.LowProcess);
-            Step(live.CurrentLowProcessConfig);
-
-            station.ProcessWrite();
-
-            Assert.Equal("Write LowProcess", Next());
-            Assert.Equal(new Dictionary<string, double> { { "Type", 4 }, { "MixingTime", 123 }, { "Temperature", -13 }, { "Condition", 1 } }, Memory("LowMixerProcessFormula"));
+            Assert.Equal("Write " + kind, Next());
+            Dictionary<string, double> expected = new Dictionary<string, double> { { "Type", 4 }, { "MixingTime", 123 }, { "Temperature", -13 }, { "Condition", 1 } };
+            // Only the high station writes the speed.
+            if (high) expected.Add("Speed", 2);
+            Assert.Equal(expected, Memory((high ? "High" : "Low") + "MixerProcessFormula"));
         }
 
         [Fact]
@@ -142,7 +138,6 @@ namespace Business.Tests
         [InlineData(false)]
         public void HandshakesRaiseTheirCompletions(bool high)
         {
-            // The enum is not a parameter: under Mono, xunit cannot read it from an assembly that refers to WPF.
             HighProcessTypeEnum kind = high ? HighProcessTypeEnum.HighProcess : HighProcessTypeEnum.LowProcess;
             HighMixerStationEx station = Station(kind);
 
