@@ -75,18 +75,9 @@ namespace Business.Tests
             return e;
         }
 
-        /// <summary>
-        /// What the PLC memory holds for a group's items, by item name.
-        /// </summary>
         private Dictionary<string, double> Memory(string groupName)
         {
-            Item[] values = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            IOPCGroup group = server.CreateGroup(deviceService.ListItems[0], groupName);
-            group.AsyncReadComplete += (items, handle) => { values = items; done.Set(); };
-            group.AsyncRead(null, 0);
-            Assert.True(done.Wait(5000));
-            return values.ToDictionary(i => i.Name, i => i.DecimalValue);
+            return DeviceMemory.Read(server, deviceService.ListItems[0], groupName);
         }
 
         private void Step(ProcessConfigNotify step)

@@ -83,19 +83,6 @@ namespace Business.Tests
         }
 
         /// <summary>
-        /// The raw value the controller holds for an item of a group.
-        /// </summary>
-        private double Controller(string groupName, int clientHandle)
-        {
-            Item[] values = null;
-            IOPCGroup group = server.CreateGroup(deviceService.ListItems[0], groupName);
-            group.AsyncReadComplete += (items, handle) => values = items;
-            group.AsyncRead(null, 0);
-            Pump(() => values != null);
-            return values.Single(i => i.ClientHandle == clientHandle).DecimalValue;
-        }
-
-        /// <summary>
         /// Runs the action and closes the message box it shows, returning the box's text.
         /// </summary>
         private string MessageShownBy(Action action)
@@ -153,8 +140,8 @@ namespace Business.Tests
             // The grid is read back once the write is done.
             Pump(() => Rows("dgvM")[1].Value == 20.55);
             Assert.Equal(20.55, Rows("dgvM")[1].Value);
-            Assert.Equal(2055, Controller("IOConfig_Main", 2));
-            Assert.Equal(125, Controller("IOConfig_Main", 1));
+            Assert.Equal(2055, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainTolerance"]);
+            Assert.Equal(125, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainDischargeDelay"]);
         }
 
         [Fact]
@@ -166,7 +153,7 @@ namespace Business.Tests
             string message = MessageShownBy(() => Call("tsmiSave_Click", form, EventArgs.Empty));
             Pump(() => false, 300);
             Assert.Equal("Discharge delay (s): the value must lie in 4s-999s", message);
-            Assert.Equal(1234, Controller("IOConfig_Main", 2));
+            Assert.Equal(1234, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainTolerance"]);
         }
 
         [Fact]
