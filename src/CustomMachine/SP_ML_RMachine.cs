@@ -49,7 +49,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
 
         protected WorkOrderModel CurrentProcessWorkOrder = new WorkOrderModel();
 
-        protected WorkOrderModel CurrentLowProcessWorkOrder = new WorkOrderModel();
+        public WorkOrderModel CurrentLowProcessWorkOrder { get; } = new WorkOrderModel();
 
         /// <summary>
         /// The orders not yet done, in production order.
@@ -77,11 +77,14 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// </summary>
         protected string[] strLineNo = new string[0];
 
-        protected AlarmNotify AlarmNotify = new AlarmNotify();
+        /// <summary>
+        /// The PLC's alarms and states and the start hints, for the host's alarm display.
+        /// </summary>
+        public AlarmNotify AlarmNotify { get; } = new AlarmNotify();
 
-        protected MixerStateNotify MixerStateNotify = new MixerStateNotify();
+        public MixerStateNotify MixerStateNotify { get; } = new MixerStateNotify();
 
-        protected MachineParametersNotify MachineParametersNotify = new MachineParametersNotify();
+        public MachineParametersNotify MachineParametersNotify { get; } = new MachineParametersNotify();
 
         protected RubberScaleEx RubberScale;
 
@@ -245,6 +248,8 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 case "RubberCallComplete":
                     SectionFormulaModel section = CurrentRubberWorkOrder.listRubberSectionFormulas.FirstOrDefault(s => s.sectionFormulaState == SystemEnum.SectionFormulaEnum.DownloadFormula);
                     if (section != null) section.sectionFormulaState = SystemEnum.SectionFormulaEnum.MiddleDischarge;
+                    // A section weighed before the mixer's rubber step waits there for that step.
+                    if (MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType != SystemEnum.ProcessTypeEnum.HighRubberFeedin) break;
                     if (MachineParametersNotify.Remote) OnRubberRemoteCallComplete();
                     else OnRubberLocalCallComplete();
                     break;
@@ -254,6 +259,12 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 case "RubberDischargeComplete":
                     RubberFeedingQueue.RemoveAll(q => q.LineNo == "Rubber");
                     CurrentRubberWorkOrder.listRubberSectionFormulas.RemoveAll(s => s.sectionFormulaState == SystemEnum.SectionFormulaEnum.Discharge);
+                    // The batch's last section is fed: the next batch's sections are weighed.
+                    if (CurrentRubberWorkOrder.listRubberSectionFormulas.Count == 0 && CurrentRubberWorkOrder.CurrentBatch < CurrentRubberWorkOrder.FinishBatch)
+                    {
+                        OnUpdateRubberFormula(CurrentRubberWorkOrder.LineNo, CurrentRubberWorkOrder.CurrentBatch + 1, 0);
+                        RubberScale.MeasurementStart();
+                    }
                     if (MachineParametersNotify.Remote) OnRubberRemoteMiddleDischargeComplete();
                     else OnRubberLocalMiddleDischargeComplete();
                     break;
@@ -387,9 +398,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 && CurrentProcessWorkOrder.listProcessConfigModels.All(s => s.ProcessStepState == SystemEnum.ProcessStepStateEnum.Complete);
         }
 
+        /// <summary>
+        /// Stores the order's state; a closed order (3) leaves the queue.
+        /// </summary>
         protected void OnUpdateWorkOrderState(AutoScale.Model.WorkOrderModel workOrderModel)
         {
             b_WorkOrder.UpdateWorkOrderState(workOrderModel);
+            if (workOrderModel.OrderState == 3) listWorkOrders.RemoveAll(w => w.WorkOrderNo == workOrderModel.WorkOrderNo);
         }
 
         protected void AddWorkOrderCompletion(AutoScale.Model.AWS.WorkOrderCompletionModel workOrderCompletionModel)
@@ -405,10 +420,41 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
 
         #region 虚方法
         /// <summary>
-        /// The PLC runs; the local-mode weighing flow.
+        /// The PLC runs; the local-mode weighing flow: the first queued order's batch and rubber
+        /// sections are weighed. When neither scale starts, the PC control is reset.
         /// </summary>
         protected virtual void OnPLCRunning()
         {
+            bool isStart = false;
+            if (listWorkOrders.Count > 0)
+            {
+                if (OnUpdateCurrentBatchFormula(listWorkOrders[0].LineNo))
+                {
+                    isStart = true;
+                    BatchStartMetering();
+                }
+                if (SystemSetting.RubberScaleExist)
+                {
+                    CurrentRubberWorkOrder.Dispose();
+                    OnUpdateRubberFormula(listWorkOrders[0].LineNo, 0, 0);
+                    List<SectionFormulaModel> sections = CurrentRubberWorkOrder.listRubberSectionFormulas;
+                    if (sections.Any(s => s.sectionFormulaState == SystemEnum.SectionFormulaEnum.DownloadFormula)
+                        && !sections.Any(s => s.sectionFormulaState == SystemEnum.SectionFormulaEnum.Discharge))
+                    {
+                        isStart = true;
+                        RubberScale.MeasurementStart();
+                    }
+                }
+            }
+            if (isStart)
+            {
+                MState = SystemEnum.RunningState.RUNNING;
+                OnUpdateWorkOrderState(new AutoScale.Model.WorkOrderModel { OrderState = 2, WorkOrderNo = listWorkOrders[0].WorkOrderNo });
+            }
+            else
+            {
+                PCControlReset(false);
+            }
         }
 
         protected virtual void OnSystemReset(bool isReset)
@@ -416,7 +462,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         }
 
         /// <summary>
-        /// Gives the queued orders their steps.
+        /// Nothing here; a machine type gives the queued orders their steps.
         /// </summary>
         protected virtual void GetWorkOrderProcess()
         {
@@ -452,8 +498,16 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
         }
 
+        /// <summary>
+        /// A local call: the main scale's line is queued once and its discharge judged.
+        /// </summary>
         protected virtual void OnLocalCallA()
         {
+            if (strLineNo.Length > 0 && !FeedingSelectQueue.Any(q => q.LineNo == strLineNo[0]))
+            {
+                FeedingSelectQueue.Add(new CallSelectModel { LineNo = strLineNo[0] });
+                MeteringCompleteDischargeJudge();
+            }
         }
 
         protected virtual void OnRemoteCallA()
@@ -519,7 +573,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         }
 
         /// <summary>
-        /// The host's language changed: the texts are shown anew.
+        /// The host's language changed: the speed text is shown anew.
         /// </summary>
         public virtual void OnSystemLanguageChange(string LanguageCode)
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using OPC.AutoWeighingSystem.Business.PropertyUI;
 
 namespace OPC.AutoWeighingSystem.Business.CustomModel
 {
@@ -6,8 +7,15 @@ namespace OPC.AutoWeighingSystem.Business.CustomModel
     /// A queued work order, or the order a scale or mixer is working on. The current orders are
     /// shared by reference, so Dispose resets them in place.
     /// </summary>
-    public class WorkOrderModel
+    public class WorkOrderModel : NotifyPropertyBase
     {
+        private int lowBatch1;
+        private int lowBatch2;
+        private int lowBatch3;
+        private int lowBatch4;
+        private int lowBatch5;
+        private string lowMixerProcess = string.Empty;
+
         public string WorkOrderNo { get; set; } = string.Empty;
 
         public string FormulaNo { get; set; } = string.Empty;
@@ -39,20 +47,20 @@ namespace OPC.AutoWeighingSystem.Business.CustomModel
         /// </summary>
         public List<int> LowBatchList { get; } = new List<int>();
 
-        public int LowBatch1 { get; set; }
+        public int LowBatch1 { get { return lowBatch1; } set { Set(ref lowBatch1, value); } }
 
-        public int LowBatch2 { get; set; }
+        public int LowBatch2 { get { return lowBatch2; } set { Set(ref lowBatch2, value); } }
 
-        public int LowBatch3 { get; set; }
+        public int LowBatch3 { get { return lowBatch3; } set { Set(ref lowBatch3, value); } }
 
-        public int LowBatch4 { get; set; }
+        public int LowBatch4 { get { return lowBatch4; } set { Set(ref lowBatch4, value); } }
 
-        public int LowBatch5 { get; set; }
+        public int LowBatch5 { get { return lowBatch5; } set { Set(ref lowBatch5, value); } }
 
         /// <summary>
         /// The text of the low mixer's current step.
         /// </summary>
-        public string LowMixerProcess { get; set; } = string.Empty;
+        public string LowMixerProcess { get { return lowMixerProcess; } set { Set(ref lowMixerProcess, value); } }
 
         /// <summary>
         /// Resets the order in place; its lists are emptied, not replaced.
