@@ -435,11 +435,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 if (SystemSetting.RubberScaleExist)
                 {
-                    CurrentRubberWorkOrder.Dispose();
+                    // The reload resets the rubber order, so every section it loads waits to be weighed.
                     OnUpdateRubberFormula(listWorkOrders[0].LineNo, 0, 0);
-                    List<SectionFormulaModel> sections = CurrentRubberWorkOrder.listRubberSectionFormulas;
-                    if (sections.Any(s => s.sectionFormulaState == SystemEnum.SectionFormulaEnum.DownloadFormula)
-                        && !sections.Any(s => s.sectionFormulaState == SystemEnum.SectionFormulaEnum.Discharge))
+                    if (CurrentRubberWorkOrder.listRubberSectionFormulas.Count > 0)
                     {
                         isStart = true;
                         RubberScale.MeasurementStart();
