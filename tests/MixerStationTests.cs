@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using DeviceServiceEx;
 using DeviceServiceEx.Device;
 using OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemClass;
@@ -80,6 +81,14 @@ namespace Business.Tests
             return DeviceMemory.Read(server, deviceService.ListItems[0], groupName);
         }
 
+        /// <summary>
+        /// Makes the calls on an exclusive scheduler, so the tasks they start run only after the last call.
+        /// </summary>
+        private static void BeforeTheirTasksRun(Action calls)
+        {
+            Task.Factory.StartNew(calls, CancellationToken.None, TaskCreationOptions.None, new ConcurrentExclusiveSchedulerPair().ExclusiveScheduler).Wait();
+        }
+
         private void Step(ProcessConfigNotify step)
         {
             step.SN = 2;
@@ -99,9 +108,11 @@ namespace Business.Tests
             HighMixerStationEx station = Station(kind);
             Step(high ? live.CurrentProcessConfig : live.CurrentLowProcessConfig);
 
-            station.ProcessWrite();
+            // A second call while the first write is pending is dropped.
+            BeforeTheirTasksRun(() => { station.ProcessWrite(); station.ProcessWrite(); });
 
             Assert.Equal("Write " + kind, Next());
+            Assert.False(events.TryTake(out string extra, 500), extra);
             Dictionary<string, double> expected = new Dictionary<string, double> { { "Type", 4 }, { "MixingTime", 123 }, { "Temperature", -13 }, { "Condition", 1 } };
             // Only the high station writes the speed.
             if (high) expected.Add("Speed", 2);
@@ -154,9 +165,10 @@ namespace Business.Tests
             device.AsyncWrite(device.DeviceGroup.ListItems.Select(i => new Item { ClientHandle = i.ClientHandle, Value = 1 }).ToArray(), 0);
             Assert.True(raised.Wait(5000));
 
-            station.PCControlReset(system);
+            BeforeTheirTasksRun(() => { station.PCControlReset(system); station.PCControlReset(system); });
 
             Assert.Equal("Reset HighProcess " + system, Next());
+            Assert.False(events.TryTake(out string extra, 500), extra);
             Assert.All(Memory("HighPCMixerControlReset").Values, v => Assert.Equal(0, v));
         }
 

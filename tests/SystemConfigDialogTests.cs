@@ -128,19 +128,22 @@ namespace Business.Tests
             Assert.Equal(mainRows, string.Join(",", Rows("dgvM").Select(r => r.ShowMassage)));
         }
 
-        [Fact]
-        public void SavingWritesTheScaledValueAndReadsItBack()
+        [Theory]
+        [InlineData(20.559, 20.55, 2055)]
+        // 10.2 * 100 is just below 1020 in double arithmetic.
+        [InlineData(10.2, 10.2, 1020)]
+        public void SavingWritesTheScaledValueAndReadsItBack(double entered, double shown, double written)
         {
             Open(AllTabs());
             DataGridView grid = Grid("dgvM");
-            grid.Rows[1].Cells["IOValueM"].Value = 20.559;
+            grid.Rows[1].Cells["IOValueM"].Value = entered;
 
             Call("tsmiSave_Click", form, EventArgs.Empty);
 
             // The grid is read back once the write is done.
-            Pump(() => Rows("dgvM")[1].Value == 20.55);
-            Assert.Equal(20.55, Rows("dgvM")[1].Value);
-            Assert.Equal(2055, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainTolerance"]);
+            Pump(() => Rows("dgvM")[1].Value == shown);
+            Assert.Equal(shown, Rows("dgvM")[1].Value);
+            Assert.Equal(written, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainTolerance"]);
             Assert.Equal(125, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainDischargeDelay"]);
         }
 

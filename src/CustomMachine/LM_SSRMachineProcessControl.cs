@@ -750,12 +750,12 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         arrLog.Add("更新当前要执行的工艺CurrentProcess");
                         global::Common.Log.GetIns().WriteReadmeLog(arrLog, global::Common.Log.LogType.WriteReadmeFile, LowProcessLogName);
 
-                        //如果当前工艺是排料工艺并且批次完成，排料
-                        if (MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessType == SystemEnum.ProcessTypeEnum.LowDischarge
-                            && CurrentLowProcessWorkOrder.LowBatchList.Count() == SystemSetting.LowMixerBatch)
+                        //如果当前工艺不是排料工艺，或是排料工艺并且批次完成，写入工艺
+                        if (MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessType != SystemEnum.ProcessTypeEnum.LowDischarge
+                            || CurrentLowProcessWorkOrder.LowBatchList.Count() == SystemSetting.LowMixerBatch)
                         {
                             arrLog = new ArrayList();
-                            arrLog.Add("当前工艺是排料工艺，批次全部完成，低混排料");
+                            arrLog.Add("当前工艺不是排料工艺，或批次全部完成，写入低混工艺");
                             global::Common.Log.GetIns().WriteReadmeLog(arrLog, global::Common.Log.LogType.WriteReadmeFile, LowProcessLogName);
 
                             if (mixerLowStation != null)

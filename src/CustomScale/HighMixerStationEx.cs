@@ -23,7 +23,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
     /// </summary>
     public class HighMixerStationEx : IDisposable
     {
-        private ArrayList arrLog = null;
+        // One list per thread: the calling thread, the tasks and the callbacks each build their
+        // own log lines.
+        [ThreadStatic]
+        private static ArrayList arrLog = null;
 
         public delegate void ScaleEventArgs(HighProcessTypeEnum HighProcessTypeEnum);
 
@@ -185,6 +188,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.HandhakeSlaveMixerProcess, ProcessLogName);
                     return;
                 }
+                // The busy flag is cleared when the call is taken, so a second call made before
+                // this write ends is dropped. The completion handler, the timeout handler or the
+                // catches below set it back to true.
+                isProcessWrite = false;
                 // The task reads CurrentProcessConfig when it runs, not when ProcessWrite is
                 // called, so a later change to the config can reach this write.
                 Task t = new Task(() =>
@@ -273,9 +280,6 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                         arrLog.Add("开始写入工艺配方数据");
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.HandhakeSlaveMixerProcess, ProcessLogName);
 
-                        // The busy flag is cleared before the write starts. The completion
-                        // handler, the timeout handler or the catch below set it back to true.
-                        isProcessWrite = false;
                         DountdownProcessParameter.Start();
                         IOPCGroupProcessParameter.AsyncWrite(itemWrites, IOPCGroupProcessParameter.DeviceGroup.TransactionID);
 
@@ -463,6 +467,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.HandhakeSlaveMixerProcess, ProcessLogName);
                     return;
                 }
+                // Cleared when the call is taken, so a second request made before this reset ends
+                // is dropped. The completion handler, the timeout handler or the catches set it back.
+                isPCControlReset = false;
                 Task t = new Task(() =>
                 {
                     try
@@ -475,7 +482,6 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                         // list is sent.
                         IOPCGroupPCControlReset.ResetDeviceGroupValue();
                         
-                        isPCControlReset = false;
                         // The countdown is given the reset mode so the timeout handler can retry
                         // with it. It is started before the write so that a quick completion finds
                         // it running and stops it.
@@ -492,6 +498,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                     }
                     catch (Exception ex)
                     {
+                        isPCControlReset = true;
                         Log.GetIns().WriteErrorLog(ex);
                     }
                 });
@@ -499,6 +506,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
             }
             catch (Exception ex)
             {
+                isPCControlReset = true;
                 Log.GetIns().WriteErrorLog(ex);
             }
         }
@@ -876,6 +884,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.HandhakeSlaveMixerProcess, ProcessLogName);
                     return;
                 }
+                // The busy flag is cleared when the call is taken, so a second request made before
+                // this read ends is dropped. It comes back to true in the completion handler or in
+                // either catch.
+                isProcessCompleteParameter = false;
                 Task t = new Task(() =>
                 {
                     try
@@ -885,9 +897,6 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                         Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.HandhakeSlaveMixerProcess, ProcessLogName);
 
 
-                        // The busy flag is cleared before the read. It comes back to true in the
-                        // completion handler or in either catch.
-                        isProcessCompleteParameter = false;
                         IOPCGroupProcessCompleteParameter.AsyncRead(null,
                             IOPCGroupProcessCompleteParameter.DeviceGroup.TransactionID);
                         arrLog = new ArrayList();
@@ -1211,10 +1220,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
             }
         }
         /// <summary>
-        /// Only resets the busy flags.
+        /// Stops the retry countdowns and resets the busy flags.
         /// </summary>
         public void Dispose()
         {
+            // A pending timeout would otherwise retry its write after the flags are reset.
+            DountdownProcessParameter?.Stop();
+            DountdownPCControlReset?.Stop();
             // The three busy flags are set back to true so that later calls are accepted.
             isPCControlReset = true;
             isProcessCompleteParameter = true;

@@ -951,7 +951,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                                         // 10^DecimalDigit, floored. 12.34 with 2 digits becomes
                                         // 1234, and 12.349 also becomes 1234. With 0 digits, -1.5
                                         // becomes -2. An empty cell writes 0.
-                                        item.Value = Math.Floor(double.Parse(dgvr.Cells["IOValueM"].Value == null ? "0" : dgvr.Cells["IOValueM"].Value.ToString()) * Math.Pow(10, item.DecimalDigit));
+                                        item.Value = Math.Floor((decimal)double.Parse(dgvr.Cells["IOValueM"].Value == null ? "0" : dgvr.Cells["IOValueM"].Value.ToString()) * (decimal)Math.Pow(10, item.DecimalDigit));
                                         break;
                                     }
                                 }
@@ -994,7 +994,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                                             }
                                         }
                                         // Same flooring scale as the main scale.
-                                        item.Value = Math.Floor(double.Parse(dgvr.Cells["IOValueA"].Value == null ? "0" : dgvr.Cells["IOValueA"].Value.ToString()) * Math.Pow(10, item.DecimalDigit));
+                                        item.Value = Math.Floor((decimal)double.Parse(dgvr.Cells["IOValueA"].Value == null ? "0" : dgvr.Cells["IOValueA"].Value.ToString()) * (decimal)Math.Pow(10, item.DecimalDigit));
                                         break;
                                     }
                                 }
@@ -1023,7 +1023,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                                     {
                                         // Liquid, rubber, Banbury and mixer items have no range
                                         // check; only the scaling applies.
-                                        item.Value = Math.Floor(double.Parse(dgvr.Cells["IOValueL"].Value == null ? "0" : dgvr.Cells["IOValueL"].Value.ToString()) * Math.Pow(10, item.DecimalDigit));
+                                        item.Value = Math.Floor((decimal)double.Parse(dgvr.Cells["IOValueL"].Value == null ? "0" : dgvr.Cells["IOValueL"].Value.ToString()) * (decimal)Math.Pow(10, item.DecimalDigit));
                                         break;
                                     }
                                 }
@@ -1041,7 +1041,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                                 {
                                     if (item.ClientHandle == (int)dgvr.Cells["ClientHandleR"].Value)
                                     {
-                                        item.Value = Math.Floor(double.Parse(dgvr.Cells["IOValueR"].Value == null ? "0" : dgvr.Cells["IOValueR"].Value.ToString()) * Math.Pow(10, item.DecimalDigit));
+                                        item.Value = Math.Floor((decimal)double.Parse(dgvr.Cells["IOValueR"].Value == null ? "0" : dgvr.Cells["IOValueR"].Value.ToString()) * (decimal)Math.Pow(10, item.DecimalDigit));
                                         break;
                                     }
                                 }
@@ -1059,7 +1059,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                                 {
                                     if (item.ClientHandle == (int)dgvr.Cells["ClientHandleB"].Value)
                                     {
-                                        item.Value = Math.Floor(double.Parse(dgvr.Cells["IOValueB"].Value == null ? "0" : dgvr.Cells["IOValueB"].Value.ToString()) * Math.Pow(10, item.DecimalDigit));
+                                        item.Value = Math.Floor((decimal)double.Parse(dgvr.Cells["IOValueB"].Value == null ? "0" : dgvr.Cells["IOValueB"].Value.ToString()) * (decimal)Math.Pow(10, item.DecimalDigit));
                                         break;
                                     }
                                 }
@@ -1077,7 +1077,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                                 {
                                     if (item.ClientHandle == (int)dgvr.Cells["ClientHandleH"].Value)
                                     {
-                                        item.Value = Math.Floor(double.Parse(dgvr.Cells["IOValueH"].Value == null ? "0" : dgvr.Cells["IOValueH"].Value.ToString()) * Math.Pow(10, item.DecimalDigit));
+                                        item.Value = Math.Floor((decimal)double.Parse(dgvr.Cells["IOValueH"].Value == null ? "0" : dgvr.Cells["IOValueH"].Value.ToString()) * (decimal)Math.Pow(10, item.DecimalDigit));
                                         break;
                                     }
                                 }
