@@ -205,8 +205,10 @@ namespace Business.Tests
             HighMixerStationEx station = Station(HighProcessTypeEnum.HighProcess);
 
             station.HighDischargeReadyFlagWrite(true);
+            // The next request is made once the station has taken the first write's completion.
+            FieldInfo idle = typeof(HighMixerStationEx).GetField("isDischargeReadyFlagWrite", BindingFlags.NonPublic | BindingFlags.Instance);
             Stopwatch watch = Stopwatch.StartNew();
-            while (Memory("HighMixerWaitDischarge")["HWaitDischarge"] != 1 && watch.ElapsedMilliseconds < 5000) Thread.Sleep(20);
+            while ((Memory("HighMixerWaitDischarge")["HWaitDischarge"] != 1 || !(bool)idle.GetValue(station)) && watch.ElapsedMilliseconds < 5000) Thread.Sleep(20);
             Assert.Equal(1, Memory("HighMixerWaitDischarge")["HWaitDischarge"]);
 
             station.HighDischargeReadyFlagWrite(false);
