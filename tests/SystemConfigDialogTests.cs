@@ -140,10 +140,11 @@ namespace Business.Tests
 
             Call("tsmiSave_Click", form, EventArgs.Empty);
 
+            Func<double> tolerance = () => DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainTolerance"];
             // The grid is read back once the write is done.
-            Pump(() => Rows("dgvM")[1].Value == shown);
+            Pump(() => tolerance() == written && Rows("dgvM")[1].Value == shown);
             Assert.Equal(shown, Rows("dgvM")[1].Value);
-            Assert.Equal(written, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainTolerance"]);
+            Assert.Equal(written, tolerance());
             Assert.Equal(125, DeviceMemory.Read(server, deviceService.ListItems[0], "IOConfig_Main")["MainDischargeDelay"]);
         }
 
