@@ -109,11 +109,11 @@ namespace Business.Tests
 
             TabControl tabs = Field<TabControl>("tabControl1");
             Assert.Equal(new[] { "tabPage1", "tabPage2", "tabPage3", "tabPage4", "tabPage5", "tabHLMixer" }, tabs.TabPages.Cast<TabPage>().Select(t => t.Name));
-            Pump(() => Rows("dgvHighMxier").Any(r => r.Value != 0));
+            Pump(() => Rows("dgvHighMixer").Any(r => r.Value != 0));
             // The liquid item is left out; rubber items stay for machine type 2, blanking items for 'Y'.
             Assert.Equal(new[] { "Discharge delay (s)", "Tolerance (kg)", "Rubber delay (s)", "Blanking time (s)" }, Rows("dgvM").Select(r => r.ShowMassage));
             Assert.Equal(new[] { 12.5, 12.34, 3, 4.5 }, Rows("dgvM").Select(r => r.Value));
-            Assert.Equal(new[] { 120.5, 60 }, Rows("dgvHighMxier").Select(r => r.Value));
+            Assert.Equal(new[] { 120.5, 60 }, Rows("dgvHighMixer").Select(r => r.Value));
         }
 
         [Theory]

@@ -157,17 +157,17 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             }
         }
 
-        private OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState rf;
+        private OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState _LowProcessState;
 
         /// <summary>
         /// 当前低混机工艺状态
         /// </summary>
         public virtual OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState LowProcessState
         {
-            get { return this.rf; }
+            get { return this._LowProcessState; }
             // Unlike HighProcessState, this setter only stores the value; LowProcessRunningState
             // and the low button are not touched here.
-            set { this.rf = value; }
+            set { this._LowProcessState = value; }
         }
         
         #region 变量
@@ -176,7 +176,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         protected OPC.AutoWeighingSystem.Business.CustomScale.HighMixerStationEx mixerLowStation;
 
         protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerPause mixerPause;
-        protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerPause mixerLowPasuse;
+        protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerPause mixerLowPause;
 
         protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerChart highMixerChart;
         protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerChart lowMixerChart;
@@ -464,7 +464,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     // now in progress, so it never drops below a batch already running. For
                     // example, a request of 3 while weighing is on 4, rubber on 2 and the process
                     // on 5 stores 5.
-                    int strCurrentBatch = MaxBatch(Batch, this.CurrentWorkOrder.CurrentBatch, this.CurrentRubberWorkOrder.CurrentBatch, this.CurrentProcessWorkOrder.CurrentBatch);
+                    int finishBatch = MaxBatch(Batch, this.CurrentWorkOrder.CurrentBatch, this.CurrentRubberWorkOrder.CurrentBatch, this.CurrentProcessWorkOrder.CurrentBatch);
                     // Updates are refused unless the named order is the one now in the process
                     // stage, so an order that is only queued cannot be cut short here.
                     if (this.CurrentProcessWorkOrder.WorkOrderNo != strWorkOrderNO)
@@ -476,24 +476,24 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         // The list entry and every current order with the same number get the same
                         // finish count and complete flag. This keeps MixerProcessEnd's end test
                         // consistent across stages.
-                        workOrderModel.FinishBatch = strCurrentBatch;
+                        workOrderModel.FinishBatch = finishBatch;
                         workOrderModel.isComplete = isComplete;
                         if (this.CurrentWorkOrder.WorkOrderNo == strWorkOrderNO)
                         {
                             this.CurrentWorkOrder.isComplete = isComplete;
-                            this.CurrentWorkOrder.FinishBatch = strCurrentBatch;
+                            this.CurrentWorkOrder.FinishBatch = finishBatch;
                         }
                         if (this.CurrentRubberWorkOrder.WorkOrderNo == strWorkOrderNO)
                         {
                             this.CurrentRubberWorkOrder.isComplete = isComplete;
-                            this.CurrentRubberWorkOrder.FinishBatch = strCurrentBatch;
+                            this.CurrentRubberWorkOrder.FinishBatch = finishBatch;
                         }
                         if (this.CurrentProcessWorkOrder.WorkOrderNo == strWorkOrderNO)
                         {
-                            this.CurrentProcessWorkOrder.FinishBatch = strCurrentBatch;
+                            this.CurrentProcessWorkOrder.FinishBatch = finishBatch;
                             this.CurrentProcessWorkOrder.isComplete = isComplete;
                         }
-                        CurrentBatch = strCurrentBatch;
+                        CurrentBatch = finishBatch;
                         result = true;
                     }
                 }
@@ -2070,9 +2070,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                     if (this.LowProcessState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
                     {
-                        this.mixerLowPasuse.Dispatcher.Invoke(new Action(() =>
+                        this.mixerLowPause.Dispatcher.Invoke(new Action(() =>
                         {
-                            this.mixerLowPasuse.Show();
+                            this.mixerLowPause.Show();
                         }));
                     }
                 }

@@ -140,21 +140,21 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             mixerLowStation.MixerProcessCancelComplete += new HighMixerStationEx.ScaleEventArgs(mixerStation_MixerProcessCancelComplete);
             mixerLowStation.MixerProcessPauseComplete += new HighMixerStationEx.ScaleEventArgs(mixerStation_MixerProcessPauseComplete);
 
-            mixerLowPasuse = new HighMixerPause(Application.Current.FindResource("W1027").ToString(), SystemEnum.HighProcessTypeEnum.LowProcess, systemSetting);
-            mixerLowPasuse.Continue += new HighMixerPause.WindowEventArgs(mixerPause_Continue);
-            mixerLowPasuse.Skip += new HighMixerPause.WindowEventArgs(mixerPause_Skip);
-            mixerLowPasuse.Cancel += new HighMixerPause.WindowEventArgs(mixerPause_Cancel);
+            mixerLowPause = new HighMixerPause(Application.Current.FindResource("W1027").ToString(), SystemEnum.HighProcessTypeEnum.LowProcess, systemSetting);
+            mixerLowPause.Continue += new HighMixerPause.WindowEventArgs(mixerPause_Continue);
+            mixerLowPause.Skip += new HighMixerPause.WindowEventArgs(mixerPause_Skip);
+            mixerLowPause.Cancel += new HighMixerPause.WindowEventArgs(mixerPause_Cancel);
 
             // Application.Current.MainWindow must already exist when this control is constructed.
-            mixerLowPasuse.Owner = Application.Current.MainWindow;
+            mixerLowPause.Owner = Application.Current.MainWindow;
             // The button starts in the Error look and disabled until a state is set or the PLC
             // connection is reported. This does not match the backing field, which starts at IDLE.
             LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0514").ToString();
             LowRunButtonAttribute.Background = ErrorBackgroundColor;
             LowRunButtonAttribute.Foreground = ErrorForegroundColor;
             LowRunButtonAttribute.Enable = false;
-            // This must stay last. The reset uses mixerLowStation and mixerLowPasuse, and
-            // mixerLowPasuse is not null-checked there.
+            // This must stay last. The reset uses mixerLowStation and mixerLowPause, and
+            // mixerLowPause is not null-checked there.
             OnLowMixerReset();
         }
 
@@ -393,9 +393,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
 
                 //低混暂停弹框关闭
-                mixerLowPasuse.Dispatcher.Invoke(new Action(() =>
+                mixerLowPause.Dispatcher.Invoke(new Action(() =>
                 {
-                    mixerLowPasuse.Close();
+                    mixerLowPause.Close();
                 }));
             }
             catch (Exception ex)
@@ -625,7 +625,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// </summary>
         private bool UpdateCurrentLowProcessStep()
         {
-            bool flag = false;
+            bool result = false;
             try
             {
                 if (CurrentLowProcessWorkOrder.listProcessConfigModels != null && CurrentLowProcessWorkOrder.listProcessConfigModels.Count > 0)
@@ -655,16 +655,16 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = processConfigModel.ProcessExecute;
                         MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessStepState = processConfigModel.ProcessStepState;
 
-                        flag = true;
+                        result = true;
                     }
                     else
                     {
-                        flag = false;
+                        result = false;
                     }
                 }
                 else
                 {
-                    flag = false;
+                    result = false;
                 }
 
                 //显示当前工艺
@@ -672,10 +672,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             }
             catch (Exception ex)
             {
-                flag = false;
+                result = false;
                 global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.WriteFile);
             }
-            return flag;
+            return result;
         }
 
         /// <summary>
@@ -783,7 +783,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// </summary>
         private bool UpdateCurrentLowProcessComplete()
         {
-            bool flag = false;
+            bool result = false;
             try
             {
                 if (CurrentLowProcessWorkOrder.listProcessConfigModels != null && CurrentLowProcessWorkOrder.listProcessConfigModels.Count > 0)
@@ -796,19 +796,19 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         processConfigModel.ProcessStepState = SystemEnum.ProcessStepStateEnum.Complete;
                     }
 
-                    flag = true;
+                    result = true;
                 }
                 else
                 {
-                    flag = false;
+                    result = false;
                 }
             }
             catch (Exception ex)
             {
-                flag = false;
+                result = false;
                 global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.WriteFile);
             }
-            return flag;
+            return result;
         }
 
         /// <summary>
@@ -817,7 +817,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// <returns></returns>
         private bool CurrentLowProcessIsEnd()
         {
-            bool flag = false;
+            bool result = false;
             try
             {
                 if (CurrentLowProcessWorkOrder.listProcessConfigModels != null && CurrentLowProcessWorkOrder.listProcessConfigModels.Count > 0)
@@ -828,29 +828,29 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         // keeps the process going.
                         if (CurrentLowProcessWorkOrder.listProcessConfigModels.Where(ps => ps.ProcessStepState != SystemEnum.ProcessStepStateEnum.Complete).Count() == 0)
                         {
-                            flag = true;
+                            result = true;
                         }
                         else
                         {
-                            flag = false;
+                            result = false;
                         }
                     }
                     else
                     {
-                        flag = false;
+                        result = false;
                     }
                 }
                 else
                 {
-                    flag = false;
+                    result = false;
                 }
             }
             catch (Exception ex)
             {
-                flag = false;
+                result = false;
                 global::Common.Log.GetIns().WriteErrorLog(ex, global::Common.Log.LogType.WriteFile);
             }
-            return flag;
+            return result;
         }
 
         /// <summary>

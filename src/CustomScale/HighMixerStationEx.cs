@@ -584,11 +584,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                 {
                     // Element 0 is the bool handed to DountdownPCControlReset.Start, so a
                     // timed-out write is resent in the same mode.
-                    bool b = (bool)ActionEventArgs[0];
+                    bool isSystemReset = (bool)ActionEventArgs[0];
                     arrLog = new ArrayList();
                     arrLog.Add("PC复归初始化所有点位 失败,写入超时");
                     Log.GetIns().WriteReadmeLog(arrLog, Log.LogType.HandhakeSlaveMixerProcess, ProcessLogName);
-                    PCControlReset(b);
+                    PCControlReset(isSystemReset);
                 }
             }
             catch (Exception ex)
@@ -974,35 +974,35 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                         pcm.SN = CurrentProcessConfig.SN;
 
                         // Any ClientHandle outside 1 to 6 is ignored.
-                        foreach (int clentHandle in dItemValues.Keys)
+                        foreach (int clientHandle in dItemValues.Keys)
                         {
-                            switch (clentHandle)
+                            switch (clientHandle)
                             {
                                 // The int casts truncate toward zero, so 2.9 becomes 2 and -2.9
                                 // becomes -2.
                                 case 1:
                                     //工艺类型
-                                    pcm.Type = (int)dItemValues[clentHandle];
+                                    pcm.Type = (int)dItemValues[clientHandle];
                                     break;
                                 case 2:
                                     //混炼时间
-                                    pcm.MixingTime = (decimal)dItemValues[clentHandle];
+                                    pcm.MixingTime = (decimal)dItemValues[clientHandle];
                                     break;
                                 case 3:
                                     //温度
-                                    pcm.Temperature = (decimal)dItemValues[clentHandle];
+                                    pcm.Temperature = (decimal)dItemValues[clientHandle];
                                     break;
                                 case 4:
                                     //电流
-                                    pcm.Current = (decimal)dItemValues[clentHandle];
+                                    pcm.Current = (decimal)dItemValues[clientHandle];
                                     break;
                                 case 5:
                                     //高低速
-                                    pcm.HighLowSpeed = (int)dItemValues[clentHandle];
+                                    pcm.HighLowSpeed = (int)dItemValues[clientHandle];
                                     break;
                                 case 6:
                                     //完成条件
-                                    pcm.Condition = (int)dItemValues[clentHandle];
+                                    pcm.Condition = (int)dItemValues[clientHandle];
                                     break;
                             }
                         }
@@ -1109,7 +1109,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
             try
             {
                 IOPCGroupDischargeReadyFlag = IOPCServer.CreateGroup(IDeviceChannel, MixerGroupParamModel.HighMixerWaitDischargeGroupName);
-                IOPCGroupDischargeReadyFlag.AsyncWriteComplete += new NetWork.ReceiveEvent.AsyncWriteCompleteEventHandler(ISubGroupDischargeReadyFlag_AsyncWriteComplete);
+                IOPCGroupDischargeReadyFlag.AsyncWriteComplete += new NetWork.ReceiveEvent.AsyncWriteCompleteEventHandler(IOPCGroupDischargeReadyFlag_AsyncWriteComplete);
             }
             catch (Exception ex)
             {
@@ -1181,7 +1181,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
             }
         }
 
-        private void ISubGroupDischargeReadyFlag_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
+        private void IOPCGroupDischargeReadyFlag_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {

@@ -76,7 +76,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             this.DecimalDigitsB = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.IOValueB = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.tabHLMixer = new System.Windows.Forms.TabPage();
-            this.dgvHighMxier = new System.Windows.Forms.DataGridView();
+            this.dgvHighMixer = new System.Windows.Forms.DataGridView();
             this.ItemNameH = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.ClientHandleH = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.IONameH = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -95,7 +95,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             this.tabPage5.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgvB)).BeginInit();
             this.tabHLMixer.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.dgvHighMxier)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvHighMixer)).BeginInit();
             this.SuspendLayout();
             // 
             // tabControl1
@@ -511,7 +511,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             // 
             // tabHLMixer
             // 
-            this.tabHLMixer.Controls.Add(this.dgvHighMxier);
+            this.tabHLMixer.Controls.Add(this.dgvHighMixer);
             this.tabHLMixer.Location = new System.Drawing.Point(4, 22);
             this.tabHLMixer.Name = "tabHLMixer";
             this.tabHLMixer.Size = new System.Drawing.Size(524, 606);
@@ -519,13 +519,13 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             this.tabHLMixer.Text = "混合机";
             this.tabHLMixer.UseVisualStyleBackColor = true;
             // 
-            // dgvHighMxier
+            // dgvHighMixer
             // 
-            this.dgvHighMxier.AllowUserToAddRows = false;
-            this.dgvHighMxier.AllowUserToDeleteRows = false;
-            this.dgvHighMxier.AllowUserToResizeRows = false;
-            this.dgvHighMxier.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
-            this.dgvHighMxier.BackgroundColor = System.Drawing.Color.White;
+            this.dgvHighMixer.AllowUserToAddRows = false;
+            this.dgvHighMixer.AllowUserToDeleteRows = false;
+            this.dgvHighMixer.AllowUserToResizeRows = false;
+            this.dgvHighMixer.AutoSizeColumnsMode = System.Windows.Forms.DataGridViewAutoSizeColumnsMode.Fill;
+            this.dgvHighMixer.BackgroundColor = System.Drawing.Color.White;
             dataGridViewCellStyle7.Alignment = System.Windows.Forms.DataGridViewContentAlignment.MiddleCenter;
             dataGridViewCellStyle7.BackColor = System.Drawing.SystemColors.Control;
             dataGridViewCellStyle7.Font = new System.Drawing.Font("宋体", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
@@ -533,24 +533,24 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             dataGridViewCellStyle7.SelectionBackColor = System.Drawing.SystemColors.Highlight;
             dataGridViewCellStyle7.SelectionForeColor = System.Drawing.SystemColors.HighlightText;
             dataGridViewCellStyle7.WrapMode = System.Windows.Forms.DataGridViewTriState.True;
-            this.dgvHighMxier.ColumnHeadersDefaultCellStyle = dataGridViewCellStyle7;
-            this.dgvHighMxier.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
-            this.dgvHighMxier.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
+            this.dgvHighMixer.ColumnHeadersDefaultCellStyle = dataGridViewCellStyle7;
+            this.dgvHighMixer.ColumnHeadersHeightSizeMode = System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+            this.dgvHighMixer.Columns.AddRange(new System.Windows.Forms.DataGridViewColumn[] {
             this.ItemNameH,
             this.ClientHandleH,
             this.IONameH,
             this.DecimalDigitsH,
             this.IOValueH});
-            this.dgvHighMxier.ContextMenuStrip = this.cms1;
-            this.dgvHighMxier.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.dgvHighMxier.Location = new System.Drawing.Point(0, 0);
-            this.dgvHighMxier.Name = "dgvHighMxier";
-            this.dgvHighMxier.RowHeadersVisible = false;
-            this.dgvHighMxier.RowTemplate.Height = 23;
-            this.dgvHighMxier.Size = new System.Drawing.Size(524, 606);
-            this.dgvHighMxier.TabIndex = 4;
-            this.dgvHighMxier.CellValidated += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvHighMxier_CellValidated);
-            this.dgvHighMxier.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dgvHighMxier_DataError);
+            this.dgvHighMixer.ContextMenuStrip = this.cms1;
+            this.dgvHighMixer.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.dgvHighMixer.Location = new System.Drawing.Point(0, 0);
+            this.dgvHighMixer.Name = "dgvHighMixer";
+            this.dgvHighMixer.RowHeadersVisible = false;
+            this.dgvHighMixer.RowTemplate.Height = 23;
+            this.dgvHighMixer.Size = new System.Drawing.Size(524, 606);
+            this.dgvHighMixer.TabIndex = 4;
+            this.dgvHighMixer.CellValidated += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvHighMixer_CellValidated);
+            this.dgvHighMixer.DataError += new System.Windows.Forms.DataGridViewDataErrorEventHandler(this.dgvHighMixer_DataError);
 
             // 
             // ItemNameH
@@ -619,7 +619,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             this.tabPage5.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dgvB)).EndInit();
             this.tabHLMixer.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.dgvHighMxier)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.dgvHighMixer)).EndInit();
             this.ResumeLayout(false);
 
         }
@@ -665,7 +665,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         private System.Windows.Forms.DataGridViewTextBoxColumn IOValueB;
 
         private System.Windows.Forms.TabPage tabHLMixer;
-        private System.Windows.Forms.DataGridView dgvHighMxier;
+        private System.Windows.Forms.DataGridView dgvHighMixer;
         private System.Windows.Forms.DataGridViewTextBoxColumn ItemNameH;
         private System.Windows.Forms.DataGridViewTextBoxColumn ClientHandleH;
         private System.Windows.Forms.DataGridViewTextBoxColumn IONameH;

@@ -636,14 +636,14 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         }
                         break;
                     case "IOConfig_HighLowMixer":
-                        if (dgvHighMxier.InvokeRequired)
+                        if (dgvHighMixer.InvokeRequired)
                         {
-                            dgvHighMxier.Invoke(new dgvDelegate(SetDgvDataSource), listConfig, groupName);
+                            dgvHighMixer.Invoke(new dgvDelegate(SetDgvDataSource), listConfig, groupName);
                         }
                         else
                         {
-                            dgvHighMxier.AutoGenerateColumns = false;
-                            dgvHighMxier.DataSource = listConfig.ToArray();
+                            dgvHighMixer.AutoGenerateColumns = false;
+                            dgvHighMixer.DataSource = listConfig.ToArray();
                         }
                         break;
                 }
@@ -889,7 +889,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         break;
                     case "tabHLMixer":
                         {
-                            dgvHighMxier.EndEdit();
+                            dgvHighMixer.EndEdit();
                             SaveSystemParameter("IOConfig_HighLowMixer");
                         }
                         break;
@@ -1073,7 +1073,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                             IOPCGroupIOConfigHighLowMixer.ResetDeviceGroupValue();
                             foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigHighLowMixer.DeviceGroup.ListItems)
                             {
-                                foreach (DataGridViewRow dgvr in dgvHighMxier.Rows)
+                                foreach (DataGridViewRow dgvr in dgvHighMixer.Rows)
                                 {
                                     if (item.ClientHandle == (int)dgvr.Cells["ClientHandleH"].Value)
                                     {
@@ -1121,7 +1121,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             MessageBox.Show(e.Exception.Message);
         }
 
-        private void dgvHighMxier_DataError(object sender, DataGridViewDataErrorEventArgs e)
+        private void dgvHighMixer_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
             MessageBox.Show(e.Exception.Message);
         }
@@ -1209,13 +1209,13 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
             }
         }
 
-        private void dgvHighMxier_CellValidated(object sender, DataGridViewCellEventArgs e)
+        private void dgvHighMixer_CellValidated(object sender, DataGridViewCellEventArgs e)
         {
             try
             {
-                if (dgvHighMxier.Rows[e.RowIndex].Cells["DecimalDigitsH"].Value == null) return;
-                int digit = int.Parse(dgvHighMxier.Rows[e.RowIndex].Cells["DecimalDigitsH"].Value.ToString());
-                dgvHighMxier.Rows[e.RowIndex].Cells["IOValueH"].Value = string.IsNullOrWhiteSpace(dgvHighMxier.Rows[e.RowIndex].Cells["IOValueH"].Value.ToString()) ? 0 : Math.Round(decimal.Parse(dgvHighMxier.Rows[e.RowIndex].Cells["IOValueH"].Value.ToString()), digit);
+                if (dgvHighMixer.Rows[e.RowIndex].Cells["DecimalDigitsH"].Value == null) return;
+                int digit = int.Parse(dgvHighMixer.Rows[e.RowIndex].Cells["DecimalDigitsH"].Value.ToString());
+                dgvHighMixer.Rows[e.RowIndex].Cells["IOValueH"].Value = string.IsNullOrWhiteSpace(dgvHighMixer.Rows[e.RowIndex].Cells["IOValueH"].Value.ToString()) ? 0 : Math.Round(decimal.Parse(dgvHighMixer.Rows[e.RowIndex].Cells["IOValueH"].Value.ToString()), digit);
             }
             catch (Exception ex)
             {
