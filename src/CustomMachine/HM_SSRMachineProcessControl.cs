@@ -6,6 +6,7 @@ using OPC.AutoWeighingSystem.Business.CustomScale;
 using OPC.AutoWeighingSystem.Business.PropertyUI;
 using OPC.AutoWeighingSystem.Business.WinForm;
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -65,7 +66,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 控件大小改变事件
         /// </summary>
         /// <param name="sizeInfo"></param>
-        protected override void OnRenderSizeChanged(System.Windows.SizeChangedInfo sizeInfo)
+        protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             base.OnRenderSizeChanged(sizeInfo);
             try
@@ -87,11 +88,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
 
         #endregion
         #region 属性
-        private OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState _HighProcessState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE;
+        private SystemEnum.RunningState _HighProcessState = SystemEnum.RunningState.IDLE;
         /// <summary>
         /// 当前高混机工艺状态
         /// </summary>
-        public OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState HighProcessState
+        public SystemEnum.RunningState HighProcessState
         {
             get
             {
@@ -112,7 +113,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     {
                         switch (value)
                         {
-                            case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE:
+                            case SystemEnum.RunningState.IDLE:
                                 HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0510").ToString();
                                 HighRunButtonAttribute.Background = IDLEBackgroundColor;
                                 HighRunButtonAttribute.Foreground = IDLEForegroundColor;
@@ -120,35 +121,35 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 // HighProcessRunningState mirrors the shown state. It is the value
                                 // the click handler, data collection and discharge logic act on.
                                 // Error is never set here, only by OnPLCStateChange.
-                                this.HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE;
+                                this.HighProcessRunningState = SystemEnum.RunningState.IDLE;
                                 break;
-                            case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Ready:
+                            case SystemEnum.RunningState.Ready:
                                 HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0511").ToString();
                                 HighRunButtonAttribute.Background = READYBackgroundColor;
                                 HighRunButtonAttribute.Foreground = READYForegroundColor;
                                 HighRunButtonAttribute.Enable = true;
-                                this.HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Ready;
+                                this.HighProcessRunningState = SystemEnum.RunningState.Ready;
                                 break;
-                            case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING:
+                            case SystemEnum.RunningState.RUNNING:
                                 HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0512").ToString();
                                 HighRunButtonAttribute.Background = RUNNINGBackgroundColor;
                                 HighRunButtonAttribute.Foreground = RUNNINGForegroundColor;
                                 HighRunButtonAttribute.Enable = true;
-                                this.HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING;
+                                this.HighProcessRunningState = SystemEnum.RunningState.RUNNING;
                                 break;
-                            case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Pause:
+                            case SystemEnum.RunningState.Pause:
                                 HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0513").ToString();
                                 HighRunButtonAttribute.Background = PAUSEBackgroundColor;
                                 HighRunButtonAttribute.Foreground = PAUSEForegroundColor;
                                 HighRunButtonAttribute.Enable = true;
-                                this.HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Pause;
+                                this.HighProcessRunningState = SystemEnum.RunningState.Pause;
                                 break;
-                            case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.MANUAL:
+                            case SystemEnum.RunningState.MANUAL:
                                 HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0515").ToString();
                                 HighRunButtonAttribute.Background = MANUALBackgroundColor;
                                 HighRunButtonAttribute.Foreground = MANUALForegroundColor;
                                 HighRunButtonAttribute.Enable = true;
-                                this.HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.MANUAL;
+                                this.HighProcessRunningState = SystemEnum.RunningState.MANUAL;
                                 break;
                         }
                     }));
@@ -157,12 +158,12 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             }
         }
 
-        private OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState _LowProcessState;
+        private SystemEnum.RunningState _LowProcessState;
 
         /// <summary>
         /// 当前低混机工艺状态
         /// </summary>
-        public virtual OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState LowProcessState
+        public virtual SystemEnum.RunningState LowProcessState
         {
             get { return this._LowProcessState; }
             // Unlike HighProcessState, this setter only stores the value; LowProcessRunningState
@@ -172,28 +173,28 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         
         #region 变量
 
-        protected OPC.AutoWeighingSystem.Business.CustomScale.HighMixerStationEx mixerStation;
-        protected OPC.AutoWeighingSystem.Business.CustomScale.HighMixerStationEx mixerLowStation;
+        protected HighMixerStationEx mixerStation;
+        protected HighMixerStationEx mixerLowStation;
 
-        protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerPause mixerPause;
-        protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerPause mixerLowPause;
+        protected HighMixerPause mixerPause;
+        protected HighMixerPause mixerLowPause;
 
-        protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerChart highMixerChart;
-        protected OPC.AutoWeighingSystem.Business.WinForm.HighMixerChart lowMixerChart;
+        protected HighMixerChart highMixerChart;
+        protected HighMixerChart lowMixerChart;
 
         protected string HighProcessLogName = "HighMixerProcess";
 
         protected string LowProcessLogName = "LowMixerProcess";
 
-        protected OPC.AutoWeighingSystem.Business.CustomModel.HighLowMixerGroupParamModel HighMixerGroupParamModel = new CustomModel.HighLowMixerGroupParamModel();
+        protected HighLowMixerGroupParamModel HighMixerGroupParamModel = new HighLowMixerGroupParamModel();
 
-        protected OPC.AutoWeighingSystem.Business.CustomModel.HighLowMixerGroupParamModel LowMixerGroupParamModel = new CustomModel.HighLowMixerGroupParamModel();
+        protected HighLowMixerGroupParamModel LowMixerGroupParamModel = new HighLowMixerGroupParamModel();
 
-        private OPC.AutoWeighingSystem.Business.PropertyUI.RunButtonAttributeNotify HighRunButtonAttribute = new RunButtonAttributeNotify();
+        private RunButtonAttributeNotify HighRunButtonAttribute = new RunButtonAttributeNotify();
 
-        protected OPC.AutoWeighingSystem.Business.PropertyUI.RunButtonAttributeNotify LowRunButtonAttribute = new RunButtonAttributeNotify();
+        protected RunButtonAttributeNotify LowRunButtonAttribute = new RunButtonAttributeNotify();
 
-        private AutoScale.Model.XML.WordCodeGroupModel ProcessWordCodeModel;
+        private WordCodeGroupModel ProcessWordCodeModel;
 
         private Button btnHMProcess;
 
@@ -201,13 +202,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// The state that all logic acts on. It is only changed by the HighProcessState setter
         /// (when the button exists) and by OnPLCStateChange.
         /// </summary>
-        public OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error;
+        public SystemEnum.RunningState HighProcessRunningState = SystemEnum.RunningState.Error;
 
         /// <summary>
         /// Compared by IsHighDischarge and the sampling loop. Nothing in this class moves it out of
         /// Error.
         /// </summary>
-        public OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState LowProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error;
+        public SystemEnum.RunningState LowProcessRunningState = SystemEnum.RunningState.Error;
 
         private string LanguageCode = "zh-CN";
 
@@ -263,9 +264,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             #region 初始化高混托盘操作
             // These group names are handed to the high-mixer station together with the HighProcess
             // kind.
-            this.HighMixerGroupParamModel = new CustomModel.HighLowMixerGroupParamModel()
+            this.HighMixerGroupParamModel = new HighLowMixerGroupParamModel()
             {
-                HighProcessTypeEnum = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess,
+                HighProcessTypeEnum = SystemEnum.HighProcessTypeEnum.HighProcess,
                 MixerProcessFormulaGroupName = "HighMixerProcessFormula",
                 MixerProcessStartGroupName = "HighMixerProcessStart",
                 MixerResetSignalGroupName = "HighPCMixerControlReset",
@@ -281,7 +282,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             // The station receives CurrentProcessConfig and CurrentProcessWorkOrder as objects.
             // Code here updates their fields instead of replacing them, so the station keeps
             // seeing the current step.
-            this.mixerStation = new OPC.AutoWeighingSystem.Business.CustomScale.HighMixerStationEx(IOPCServer, IDeviceChannel, systemSetting, this.MixerRealTimeValueNotify, this.MixerRealTimeValueNotify.CurrentProcessConfig, this.CurrentProcessWorkOrder, this.HighMixerGroupParamModel);
+            this.mixerStation = new HighMixerStationEx(IOPCServer, IDeviceChannel, systemSetting, this.MixerRealTimeValueNotify, this.MixerRealTimeValueNotify.CurrentProcessConfig, this.CurrentProcessWorkOrder, this.HighMixerGroupParamModel);
             // All station events are subscribed before any write can be issued. The first write
             // happens only after a button click.
             this.mixerStation.MixerProcessWriteComplete += mixerStation_MixerProcessWriteComplete;
@@ -294,7 +295,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             this.mixerStation.MixerProcessPauseComplete += mixerStation_MixerProcessPauseComplete;
 
             // The pause dialog is created once and reused. Show and Close toggle it.
-            this.mixerPause = new HighMixerPause(Application.Current.FindResource("W1026").ToString(), OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess, systemSetting);
+            this.mixerPause = new HighMixerPause(Application.Current.FindResource("W1026").ToString(), SystemEnum.HighProcessTypeEnum.HighProcess, systemSetting);
             this.mixerPause.Continue += mixerPause_Continue;
             this.mixerPause.Skip += mixerPause_Skip;
             this.mixerPause.Cancel += mixerPause_Cancel;
@@ -319,7 +320,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 // base class flow is used unchanged.
                 if (this.MixerStateNotify.HighMixerControlMode)
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add("PLCRuning 当前为工控端，执行工控计量流程");
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                     // With no queued work order nothing can start, and the PC control is reset at
@@ -379,7 +380,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             {
                                 // MState RUNNING is what lets the high-mixer button respond to
                                 // clicks.
-                                this.MState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING;
+                                this.MState = SystemEnum.RunningState.RUNNING;
                                 // Order state 2 is written for the first work order as soon as any
                                 // scale starts.
                                 this.OnUpdateWorkOrderState(new AutoScale.Model.WorkOrderModel()
@@ -394,7 +395,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 CurrentProcessWorkOrder.FormulaNo = this.listWorkOrders[0].FormulaNo;
                                 CurrentProcessWorkOrder.LineNo = this.listWorkOrders[0].LineNo;
                             }
-                            catch (System.Exception Ex)
+                            catch (Exception Ex)
                             {
 
                                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.DataBaseError);
@@ -415,14 +416,14 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add("PLCRuning 当前为本控端，执行本控计量流程");
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                     // Local mode: this class adds only the debug log.
                     base.OnPLCRunning();
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -457,7 +458,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             CurrentBatch = 0;
             try
             {
-                CustomModel.WorkOrderModel workOrderModel = this.listWorkOrders.Where<CustomModel.WorkOrderModel>(wo => wo.WorkOrderNo == strWorkOrderNO).FirstOrDefault<CustomModel.WorkOrderModel>();
+                WorkOrderModel workOrderModel = this.listWorkOrders.Where(wo => wo.WorkOrderNo == strWorkOrderNO).FirstOrDefault();
                 if (workOrderModel != null)
                 {
                     // The finish count is the largest of the requested batch and the three batches
@@ -559,7 +560,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 this.LanguageCode = LanguageCode;
                 base.OnSystemLanguageChange(LanguageCode);
                 /*更新工艺叫料列表显示语言*/
-                var processLWordCode = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemClass.LoadDeviceXml.listWordCodeGroupModels.Where(gName => gName.GroupName == "ProcessConfigTable").FirstOrDefault<AutoScale.Model.XML.WordCodeGroupModel>();
+                var processLWordCode = LoadDeviceXml.listWordCodeGroupModels.Where(gName => gName.GroupName == "ProcessConfigTable").FirstOrDefault();
                 // The high and low work orders' steps are re-translated here. The displays are
                 // then rebuilt with the new language.
                 foreach (var processConfigModel in this.CurrentProcessWorkOrder.listProcessConfigModels.Concat(this.CurrentLowProcessWorkOrder.listProcessConfigModels))
@@ -584,22 +585,22 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 // values.
                 switch (this.HighProcessRunningState)
                 {
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE:
+                    case SystemEnum.RunningState.IDLE:
                         this.HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0510").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Ready:
+                    case SystemEnum.RunningState.Ready:
                         this.HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0511").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING:
+                    case SystemEnum.RunningState.RUNNING:
                         this.HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0512").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Pause:
+                    case SystemEnum.RunningState.Pause:
                         this.HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0513").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.MANUAL:
+                    case SystemEnum.RunningState.MANUAL:
                         this.HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0515").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error:
+                    case SystemEnum.RunningState.Error:
                         this.HighRunButtonAttribute.TitleName = Application.Current.FindResource("W0514").ToString();
                         break;
                 }
@@ -607,28 +608,28 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 #region 低混机启动工艺按钮状态
                 switch (this.LowProcessRunningState)
                 {
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE:
+                    case SystemEnum.RunningState.IDLE:
                         this.LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0510").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Ready:
+                    case SystemEnum.RunningState.Ready:
                         this.LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0511").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING:
+                    case SystemEnum.RunningState.RUNNING:
                         this.LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0512").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Pause:
+                    case SystemEnum.RunningState.Pause:
                         this.LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0513").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.MANUAL:
+                    case SystemEnum.RunningState.MANUAL:
                         this.LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0515").ToString();
                         break;
-                    case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error:
+                    case SystemEnum.RunningState.Error:
                         this.LowRunButtonAttribute.TitleName = Application.Current.FindResource("W0514").ToString();
                         break;
                 }
                 #endregion
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -657,7 +658,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         });
                         // Kept in a field because ShowHighProcess needs it later for the waiting
                         // text.
-                        ProcessWordCodeModel = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemClass.LoadDeviceXml.listWordCodeGroupModels.Where(gName => gName.GroupName == "ProcessConfigTable").FirstOrDefault<AutoScale.Model.XML.WordCodeGroupModel>();
+                        ProcessWordCodeModel = LoadDeviceXml.listWordCodeGroupModels.Where(gName => gName.GroupName == "ProcessConfigTable").FirstOrDefault();
 
                         foreach (var item in wordCodeModel)
                         {
@@ -668,7 +669,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 {
                                     // The list is replaced, not appended, so reloading does not
                                     // duplicate steps.
-                                    itemwo.listProcessConfigModels = new List<CustomModel.ProcessConfigModel>();
+                                    itemwo.listProcessConfigModels = new List<ProcessConfigModel>();
                                     // Steps are added in SN order, so list order matches execution
                                     // order. ShowHighProcess relies on that.
                                     foreach (var itemProcess in item.OrderBy(sn => sn.SN).ToList())
@@ -681,7 +682,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                         _ProcessConfigModel.Type = itemProcess.Type;
                                         // ProcessType is the numeric Type cast to the enum. A
                                         // value with no enum member is kept as a plain number.
-                                        _ProcessConfigModel.ProcessType = (OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessTypeEnum)itemProcess.Type;
+                                        _ProcessConfigModel.ProcessType = (SystemEnum.ProcessTypeEnum)itemProcess.Type;
                                         _ProcessConfigModel.MixingTime = itemProcess.MixingTime;
                                         _ProcessConfigModel.Temperature = itemProcess.Temperature;
                                         _ProcessConfigModel.HighLowSpeed = itemProcess.HighLowSpeed;
@@ -705,7 +706,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.DataBaseError);
             }
@@ -720,7 +721,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                CustomModel.WorkOrderModel wom = this.listWorkOrders.Where(ln => ln.LineNo == LineNo).FirstOrDefault<CustomModel.WorkOrderModel>();
+                WorkOrderModel wom = this.listWorkOrders.Where(ln => ln.LineNo == LineNo).FirstOrDefault();
                 if (wom != null)
                 {
                     // The previous contents are disposed before the fields are refilled from the
@@ -772,7 +773,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -791,7 +792,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     item.ProcessStepState = SystemEnum.ProcessStepStateEnum.Default;
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -802,7 +803,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// </summary>
         protected override bool UpdateCurrentProcessStep()
         {
-            this.arrLog = new System.Collections.ArrayList();
+            this.arrLog = new ArrayList();
             this.arrLog.Add("更新当前要执行的工艺CurrentProcessConfig");
             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
             bool result = false;
@@ -814,12 +815,12 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     // The next step is the lowest SN still in Default. Steps already Running or
                     // Complete are never picked again in this batch.
-                    var processConfigModel = this.CurrentProcessWorkOrder.listProcessConfigModels.OrderBy(sn => sn.SN).Where(ps => ps.ProcessStepState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessStepStateEnum.Default).FirstOrDefault<ProcessConfigModel>();
+                    var processConfigModel = this.CurrentProcessWorkOrder.listProcessConfigModels.OrderBy(sn => sn.SN).Where(ps => ps.ProcessStepState == SystemEnum.ProcessStepStateEnum.Default).FirstOrDefault();
                     if (processConfigModel != null)
                     {
                         // Marked Running before the copy, so UpdateCurrentProcessComplete can find
                         // it by state when the step ends.
-                        processConfigModel.ProcessStepState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessStepStateEnum.Running;
+                        processConfigModel.ProcessStepState = SystemEnum.ProcessStepStateEnum.Running;
                         // CurrentProcessConfig is the object the station was given in the
                         // constructor. Copying the fields into it, not swapping the object, keeps
                         // that link.
@@ -859,7 +860,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 else
                    this.ShowHighProcess(true);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 result = false;
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
@@ -874,7 +875,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add(string.Format("工单号{0},批次号{1}，工艺步{2},高混机动作执行完成", this.CurrentProcessWorkOrder.WorkOrderNo, this.CurrentProcessWorkOrder.CurrentBatch, this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType));
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 // Continue on a feeding step does not finish it. It queues the scale's discharge,
@@ -883,12 +884,12 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 switch (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType)
                 {
                     case SystemEnum.ProcessTypeEnum.HighRubberFeedin: //工艺2是1号高混机胶料提升机进胶排料
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("胶料工艺执行中，开始执行胶料排料动作"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug, this.HighProcessLogName);
-                        if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessContinue)
+                        if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessContinue)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺2入胶小料 启动完成，ProcessContinue，胶磅通过工艺叫料"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                             // For the rubber step, the call hands over to the rubber scale's
@@ -897,9 +898,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             this.OnMixerRubberProcessComplete();
                         }
                         //跳过工艺 进行时间清零
-                        else if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessSkip)
+                        else if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessSkip)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺2入胶小料 启动完成，ProcessSkip，判断下一工艺"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
 
@@ -910,13 +911,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         }
                         break;
                     case SystemEnum.ProcessTypeEnum.HighMainFeedin://工艺1是1号高混机密炼主副胶条加料
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("主磅工艺执行中，开始执行主磅排料动作"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug, this.HighProcessLogName);
                         //工艺继续打刻排料请求
-                        if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessContinue)
+                        if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessContinue)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺入主副液 启动完成，ProcessContinue，主磅通过工艺叫料"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                             // For the main-feed step the scale's discharge is queued.
@@ -924,9 +925,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             this.OnMixerMainProcessComplete();
                         }
                         //跳过工艺 进行时间清零
-                        else if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessSkip)
+                        else if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessSkip)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺入主副液 启动完成，ProcessSkip，判断下一工艺"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                             // The main scale queue is cleared on skip for the same reason as the
@@ -941,9 +942,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         // Manual feed, mixing and discharge finish as soon as the controller
                         // reports them, for both the default and skip cases. Other execute values
                         // leave the step Running here.
-                        if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessDefalt || this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessSkip)
+                        if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessDefalt || this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessSkip)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺{0} 启动完成，判断下一工艺", this.MixerRealTimeValueNotify.CurrentProcessConfig.Type.ToString()));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                             this.OnMixerProcessUpdateProcessStateAndNextProcess();
@@ -951,7 +952,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         break;
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -970,10 +971,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     // Only the first Running step is completed. The return value is true whenever
                     // the list has steps, even if none was Running.
-                    var processConfigModel = this.CurrentProcessWorkOrder.listProcessConfigModels.Where(ps => ps.ProcessStepState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessStepStateEnum.Running).FirstOrDefault<ProcessConfigModel>();
+                    var processConfigModel = this.CurrentProcessWorkOrder.listProcessConfigModels.Where(ps => ps.ProcessStepState == SystemEnum.ProcessStepStateEnum.Running).FirstOrDefault();
                     if (processConfigModel != null)
                     {
-                        processConfigModel.ProcessStepState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessStepStateEnum.Complete;
+                        processConfigModel.ProcessStepState = SystemEnum.ProcessStepStateEnum.Complete;
                     }
                     result = true;
                 }
@@ -984,7 +985,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 // The top row drops any waiting text once a step ends.
                 this.ShowHighProcess(false);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 result = false;
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
@@ -1002,7 +1003,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add("工艺手动复归开始");
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 // Clears the start-check hints from IsHighProcessStart along with the batch, step,
@@ -1032,7 +1033,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     this.mixerPause.Close();
                 }));
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1058,7 +1059,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 else
                     this.MixerStateNotify.HighLowSpeed = "";
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1089,7 +1090,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
 
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1107,19 +1108,19 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 if (!this.MixerStateNotify.HighMixerControlMode)
                 {
 
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("当前为本控端，执行叫料流程"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                     base.OnLocalCallA();
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("当前为工控端，工控不支持按钮叫料"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1133,11 +1134,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             try
             {
                 // Remote calls are only logged; nothing is started here.
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add(string.Format("当前为远端叫料，工控不支持远端叫料"));
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1156,7 +1157,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     this.OnMixerDischargingStartTime();
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1175,7 +1176,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("主磅投料完成 当前为工控端，执行工控工艺下一步"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                         /*记录投料结束时间*/
@@ -1186,7 +1187,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("主磅投料完成 当前为本控端，执行本控工艺下一步"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                         base.OnMainDischargingCompleteNextProcess();
@@ -1194,13 +1195,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("主磅投料完成 当前为本控端，执行本控工艺下一步"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                     base.OnMainDischargingCompleteNextProcess();
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1226,7 +1227,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1242,7 +1243,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             // discharge.
             if (this.MixerStateNotify.HighMixerControlMode)
             {
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add(string.Format("胶料秤切手动, 当前为工控端，执行工控工艺下一步"));
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                 this.OnMixerProcessUpdateProcessStateAndNextProcess();
@@ -1261,13 +1262,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             try
             {
                 /*如果工艺当前是胶工艺，且胶磅投料完成，工艺无需等待，接着执行*/
-                if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType != OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessTypeEnum.HighRubberFeedin)
+                if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType != SystemEnum.ProcessTypeEnum.HighRubberFeedin)
                     return;
                 // For the button-call path there is no batch or section match. Any section in
                 // MiddleDischarge is enough while a rubber step is running.
-                if (this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(sms => sms.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).Count<SectionFormulaModel>() > 0)
+                if (this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(sms => sms.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).Count() > 0)
                 {
-                    var currentMeterState = this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(meterState => meterState.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).FirstOrDefault<SectionFormulaModel>();
+                    var currentMeterState = this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(meterState => meterState.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).FirstOrDefault();
                     if (currentMeterState != null)
                     {
                         // The discharge runs once per queue entry. A second call before the queue
@@ -1305,18 +1306,18 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 //工艺中进行自动循环工艺配置方式：工艺需依赖当前段排料完成后工艺等待排料，自动到下一段批次才可以进行下一工艺
                 //工艺是胶工艺,工艺1未排料完成,工艺2才可进行
 
-                if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessTypeEnum.HighRubberFeedin)
+                if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType == SystemEnum.ProcessTypeEnum.HighRubberFeedin)
                 {
-                    if (this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(sms => sms.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).Count<SectionFormulaModel>() > 0)
+                    if (this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(sms => sms.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).Count() > 0)
                     {
-                        var currentMeterState = this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(meterState => meterState.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).FirstOrDefault<SectionFormulaModel>();
+                        var currentMeterState = this.CurrentRubberWorkOrder.listRubberSectionFormulas.Where(meterState => meterState.sectionFormulaState == SystemEnum.SectionFormulaEnum.MiddleDischarge).FirstOrDefault();
                         if (currentMeterState != null)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("胶料当前批次:{0},工艺当前批次：{1}", currentMeterState.CurrentBatch, this.CurrentProcessWorkOrder.CurrentBatch));
                             this.arrLog.Add(string.Format("胶料当前段:{0},工艺当前段：{1}", currentMeterState.Section, this.MixerRealTimeValueNotify.CurrentProcessConfig.StepNo));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug, "process");
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add("主磅当前为远端叫料");
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug, this.RubberScaleParam.ScaleType.ToString());
                             // Discharge only runs when the rubber section in MiddleDischarge
@@ -1332,7 +1333,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1351,7 +1352,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     this.OnMixerDischargingStartTime();
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1378,7 +1379,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("胶投料完成 当前为工控端，执行工控工艺下一步"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug, this.HighProcessLogName);
                         /*记录投料结束时间*/
@@ -1412,7 +1413,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     // On reconnect the last real state is assigned back to itself so the setter
                     // runs again. This restores the button text, colours, enable flag and
                     // HighProcessRunningState that the disconnect branch replaced.
-                    if (this.HighProcessRunningState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error)
+                    if (this.HighProcessRunningState == SystemEnum.RunningState.Error)
                     {
                             this.HighProcessState = this.HighProcessState;                   
                     }
@@ -1421,7 +1422,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     // The disconnect branch changes only the display and HighProcessRunningState,
                     // and leaves _HighProcessState as it was so reconnect can restore it.
-                    if (this.HighProcessRunningState != OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error)
+                    if (this.HighProcessRunningState != SystemEnum.RunningState.Error)
                     {
                         if (this.btnHMProcess != null)
                         {
@@ -1433,13 +1434,13 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 this.HighRunButtonAttribute.Enable = false;
                                 // While in Error, clicks, data collection and
                                 // HighMixerDischargeRun all treat the high mixer as not running.
-                                this.HighProcessRunningState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error;
+                                this.HighProcessRunningState = SystemEnum.RunningState.Error;
                             }));
                         }
                     }
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1497,23 +1498,23 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add(string.Format("点击高混机启动按钮"));
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 // Clicks only act while the scale side is RUNNING (MState is set to RUNNING in
                 // OnPLCRunning). In any other state the button does nothing.
-                if (this.MState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
+                if (this.MState == SystemEnum.RunningState.RUNNING)
                 {
                     // This switches on HighProcessRunningState, not HighProcessState. That field
                     // starts as Error and is only moved out of Error by the HighProcessState
                     // setter, so clicks are ignored until a state has been applied to the button.
                     switch (this.HighProcessRunningState)
                     {
-                        case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE:
+                        case SystemEnum.RunningState.IDLE:
                             // Ready is shown before the checks. If IsHighProcessStart fails the
                             // state stays Ready with the alarm hints set, and the next click goes
                             // through the Ready branch, which clears them and returns to IDLE.
-                            this.HighProcessState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Ready;
+                            this.HighProcessState = SystemEnum.RunningState.Ready;
                             if (this.IsHighProcessStart())
                             {
                                 // The steps always come from the first work order in the list.
@@ -1522,7 +1523,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 // matters.
                                 this.OnUpdateCurrentProcessDetail(this.listWorkOrders[0].LineNo);
                                 //工作前准备
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add(string.Format("工单工艺状态初始化"));
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                                 // Puts every step back to Default and ProcessContinue so the batch
@@ -1533,18 +1534,18 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 this.DeletePossibleProcessRemains(this.CurrentProcessWorkOrder.WorkOrderNo, this.CurrentProcessWorkOrder.CurrentBatch);
 
                                 /*工艺开始*/
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add(string.Format("高混工艺启动开始"));
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                                 // RUNNING is set before the first write. The data-collection loop
                                 // and HighMixerDischargeRun both check HighProcessRunningState,
                                 // and the write-complete event can fire soon after ProcessWrite.
-                                this.HighProcessState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING;
+                                this.HighProcessState = SystemEnum.RunningState.RUNNING;
                                 this.ProcessRunStart();
                             }
 
                             break;
-                        case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Ready:
+                        case SystemEnum.RunningState.Ready:
                             // These flags are the hints that IsHighProcessStart raised on a failed
                             // start. Leaving Ready clears them.
                             this.AlarmNotify.HMixerHostMotorStop = false;
@@ -1552,9 +1553,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             this.AlarmNotify.HMixerDischargeDoorNoOPenEnough = false;
                             this.AlarmNotify.HMixerControlMode = false;
                             this.AlarmNotify.HostCallLocal = false;
-                            this.HighProcessState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE;
+                            this.HighProcessState = SystemEnum.RunningState.IDLE;
                             break;
-                        case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING:
+                        case SystemEnum.RunningState.RUNNING:
                             try
                             {
                                 // While running, a click only opens the live chart; it does not
@@ -1570,11 +1571,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
                             }
                             break;
-                        case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Pause:
+                        case SystemEnum.RunningState.Pause:
                             break;
-                        case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.MANUAL:
+                        case SystemEnum.RunningState.MANUAL:
                             break;
-                        case OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.Error:
+                        case SystemEnum.RunningState.Error:
                             break;
                     }
                 }
@@ -1595,7 +1596,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add(string.Format("高混机初始化完成"));
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 // ProcessWrite is only issued when a Default step was found. An empty step list
@@ -1620,16 +1621,16 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 写入工艺参数完成，读取工艺参数
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
-        protected void mixerStation_MixerProcessWriteComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
+        protected void mixerStation_MixerProcessWriteComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("{0},{1}:高混机参数及命令写入完成", this.MixerRealTimeValueNotify.CurrentProcessConfig.Type, this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessMassage));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("保存工艺开始时间"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     // Start records are written before the station is told to start, so the stored
@@ -1655,10 +1656,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("{0},{1}:低混机参数及命令写入完成", this.MixerRealTimeValueNotify.CurrentLowProcessConfig.Type, this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessMassage));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("保存工艺开始时间"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                     // The low-mixer branch records with the low work order and step, and
@@ -1681,11 +1682,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 启动完成
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
-        protected void mixerStation_MixerProcessStartComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
+        protected void mixerStation_MixerProcessStartComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     if (this.mixerStation != null)
                     {
@@ -1713,19 +1714,19 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
         /// <param name="ProcessConfigModel"></param>
-        protected void mixerStation_ProcessCompleteParameter(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, CustomModel.ProcessConfigModel ProcessConfigModel)
+        protected void mixerStation_ProcessCompleteParameter(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, ProcessConfigModel ProcessConfigModel)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("保存工艺结束时间"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     // The end records are saved before the step logic runs, so they are stored
                     // even if advancing fails.
                     this.OnMixerProcessCompleteParameter(HighProcessTypeEnum, ProcessConfigModel);
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add("混合类型：" + ((int)HighProcessTypeEnum == 0 ? "高混" : "低混"));
                     this.arrLog.Add("工单号：" + ProcessConfigModel.WorkOrderNo);
                     this.arrLog.Add("批次：" + ProcessConfigModel.Batch);
@@ -1743,11 +1744,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("保存工艺结束时间"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                     this.OnMixerProcessCompleteParameter(HighProcessTypeEnum, ProcessConfigModel);
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add("混合类型：" + ((int)HighProcessTypeEnum == 0 ? "高混" : "低混"));
                     this.arrLog.Add("工单号：" + ProcessConfigModel.WorkOrderNo);
                     this.arrLog.Add("批次：" + ProcessConfigModel.Batch);
@@ -1764,9 +1765,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     {
                         case SystemEnum.ProcessTypeEnum.LowMixed://工艺21是二号混炼机
                         case SystemEnum.ProcessTypeEnum.LowDischarge://工艺22是二号混炼机排料
-                            if (this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessDefalt || this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessSkip)
+                            if (this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessDefalt || this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute == SystemEnum.ProcessExecute.ProcessSkip)
                             {
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add(string.Format("工艺{0} 启动完成，判断下一工艺", this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessType.ToString()));
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                                 this.OnLowMixerProcessUpdateProcessStateAndNextProcess();
@@ -1778,7 +1779,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
 
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -1788,18 +1789,18 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 手动复归完成
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
-        protected void mixerStation_MixerResetComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, bool boolMixerReset)
+        protected void mixerStation_MixerResetComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, bool boolMixerReset)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     // True comes with a full reset of the high mixer. The PLC wait flag is cleared
                     // and the button returns to IDLE. False is the cancel path, which goes on to a
                     // step initialize.
                     if (boolMixerReset)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("高混复归完成"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         // Clearing the wait flag here keeps a discharge wait from a stopped batch
@@ -1810,11 +1811,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             this.mixerStation.HighDischargeReadyFlagWrite(false);
                         }
                         //工作完成
-                        this.HighProcessState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE;
+                        this.HighProcessState = SystemEnum.RunningState.IDLE;
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("工艺暂停取消，复归执行完成，工艺结束初始化执行开始"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         if (this.mixerStation != null)
@@ -1829,18 +1830,18 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     if (boolMixerReset)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("低混复归完成"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                         //工作完成
-                        this.LowProcessState = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.IDLE;
+                        this.LowProcessState = SystemEnum.RunningState.IDLE;
                     }
                     else
                     {
                         // Both branches run the same initialize. Only the log text differs.
                         if (this.isLowMixerProcessStart)//高混新批次排料，低混工艺执行完毕后，复归过后进行开始工艺，结束工艺重新开始
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("高混新批次排料，低混复归执行完成，工艺结束初始化执行开始"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                             if (this.mixerLowStation != null)
@@ -1850,7 +1851,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         }
                         else
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺暂停取消，复归执行完成，工艺结束初始化执行开始"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                             if (this.mixerLowStation != null)
@@ -1872,17 +1873,17 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
         /// <param name="isExecuteProcessEnd">是否为工艺结束正常执行完毕</param>
-        protected void mixerStation_MixerProcessInitializeComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, bool isExecuteProcessEnd)
+        protected void mixerStation_MixerProcessInitializeComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, bool isExecuteProcessEnd)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     // True only after a normal end (ProcessInitialize(true)). A cancel goes
                     // through the reset branch with false.
                     if (isExecuteProcessEnd)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("高混工艺结束，初始化执行完成"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
 
@@ -1898,7 +1899,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             /*填充下一批低混工艺*/
                             OnUpdateCurrentLowProcessDetail();
                             /*复归低混机之后开始开始低混开始工艺，重新进行低混新批次工艺*/
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("高混排料批次:{0}，低混复归执行开始", this.CurrentProcessWorkOrder.CurrentBatch));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                             // The low mixer is restarted by a cancel, not a direct start. Its
@@ -1909,7 +1910,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("高混工艺暂停取消，复归执行完成，工艺初始化执行完成"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     }
@@ -1925,7 +1926,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     // order is cleared and the waiting high discharge is allowed through.
                     if (isExecuteProcessEnd)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("高混工艺结束，初始化执行完成"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                         this.CurrentLowProcessWorkOrder.Dispose();
@@ -1941,7 +1942,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         // by an operator cancel.
                         if (isLowMixerProcessStart)//高混新批次排料，低混工艺执行完毕后，复归过后进行开始工艺，结束工艺重新开始
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("高混新批次排料，低混复归执行完成"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                             // Cleared here so a later operator cancel on the low mixer takes the
@@ -1951,7 +1952,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             // sequence. Otherwise the prepared next batch is started.
                             if (string.IsNullOrWhiteSpace(this.CurrentLowProcessWorkOrder.FormulaNo))
                             {
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add(string.Format("低混为空，低混工艺重新开始"));
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                                 /*低混为空，工艺重新开始*/
@@ -1959,7 +1960,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             }
                             else
                             {
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add(string.Format("低混不为空，低混工艺新批次开始"));
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                                 /*更新当前要执行的低混工艺批次*/
@@ -1970,7 +1971,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         }
                         else
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("工艺暂停取消，复归执行完成，工艺初始化执行完成"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                             this.CurrentLowProcessWorkOrder.Dispose();
@@ -1990,19 +1991,19 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 工艺继续执行完成
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
-        protected void mixerStation_MixerProcessContinueComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
+        protected void mixerStation_MixerProcessContinueComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("工艺继续执行完成"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("工艺继续执行完成"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                 }
@@ -2017,19 +2018,19 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 工艺跳过(取消)执行完成
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
-        protected void mixerStation_MixerProcessCancelComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
+        protected void mixerStation_MixerProcessCancelComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("工艺跳过(取消)执行完成"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("工艺跳过(取消)执行完成"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                 }
@@ -2044,18 +2045,18 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// 工艺暂停执行完成
         /// </summary>
         /// <param name="HighProcessTypeEnum"></param>
-        protected void mixerStation_MixerProcessPauseComplete(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
+        protected void mixerStation_MixerProcessPauseComplete(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum)
         {
             try
             {
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("工艺暂停"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     // The pause dialog only opens while the process is RUNNING. A pause reported
                     // in any other state is only logged.
-                    if (this.HighProcessState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
+                    if (this.HighProcessState == SystemEnum.RunningState.RUNNING)
                     {
                         this.mixerPause.Dispatcher.Invoke(new Action(() =>
                         {
@@ -2065,10 +2066,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("工艺暂停"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
-                    if (this.LowProcessState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
+                    if (this.LowProcessState == SystemEnum.RunningState.RUNNING)
                     {
                         this.mixerLowPause.Dispatcher.Invoke(new Action(() =>
                         {
@@ -2096,20 +2097,20 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             {
                 // The dialog passes the mixer kind as its argument. A value that is not a
                 // HighProcessTypeEnum throws, is logged, and returns false.
-                OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum processTypeEnum = (OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum)EventArgs;
+                SystemEnum.HighProcessTypeEnum processTypeEnum = (SystemEnum.HighProcessTypeEnum)EventArgs;
 
-                if (processTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (processTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     // Continue, skip and cancel are only accepted in PC control mode. This check
                     // uses the high mixer's mode for both mixers.
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("工艺继续执行开始"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         // The execute flag is set before the station call, so the completion
                         // handlers see ProcessContinue when they decide what to do with the step.
-                        this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessContinue;
+                        this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute = SystemEnum.ProcessExecute.ProcessContinue;
                         if (this.mixerStation != null)
                         {
                             this.mixerStation.ProcessContinue();
@@ -2118,7 +2119,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("继续工艺必须在工控状态下，本空状态下无法继续工艺"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         return false;
@@ -2128,10 +2129,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("工艺继续执行开始"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
-                        this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessContinue;
+                        this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = SystemEnum.ProcessExecute.ProcessContinue;
                         if (this.mixerLowStation != null)
                         {
                             this.mixerLowStation.ProcessContinue();
@@ -2140,7 +2141,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("继续工艺必须在工控状态下，本控状态下无法继续工艺"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                         return false;
@@ -2164,18 +2165,18 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             try
             {
 
-                OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum processTypeEnum = (OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum)EventArgs;
+                SystemEnum.HighProcessTypeEnum processTypeEnum = (SystemEnum.HighProcessTypeEnum)EventArgs;
 
-                if (processTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (processTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("密炼机工艺跳过"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         // A skip is sent to the controller as a cancel. ProcessSkip is what tells
                         // OnMixerProcessComplete to advance without a scale discharge.
-                        this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessSkip;
+                        this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute = SystemEnum.ProcessExecute.ProcessSkip;
                         if (this.mixerStation != null)
                         {
                             this.mixerStation.ProcessCancel();
@@ -2184,7 +2185,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("跳过工艺必须在工控状态下，本空状态下无法跳过工艺"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         return false;
@@ -2194,10 +2195,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("密炼机工艺跳过"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
-                        this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessSkip;
+                        this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = SystemEnum.ProcessExecute.ProcessSkip;
                         if (this.mixerLowStation != null)
                         {
                             this.mixerLowStation.ProcessCancel();
@@ -2206,7 +2207,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("跳过工艺必须在工控状态下，本控状态下无法跳过工艺"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                         return false;
@@ -2230,17 +2231,17 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum processTypeEnum = (OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum)EventArgs;
-                if (processTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                SystemEnum.HighProcessTypeEnum processTypeEnum = (SystemEnum.HighProcessTypeEnum)EventArgs;
+                if (processTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("工艺取消，准备复归"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         // A cancel resets the controller with false. That leads through
                         // reset-complete and initialize-complete to MixerProcessEnd.
-                        this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessCancel;
+                        this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessExecute = SystemEnum.ProcessExecute.ProcessCancel;
                         if (this.mixerStation != null)
                         {
                             this.mixerStation.PCControlReset(false);
@@ -2249,7 +2250,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("取消工艺必须在工控状态下，本空状态下无法取消工艺"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         return false;
@@ -2259,10 +2260,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 {
                     if (this.MixerStateNotify.HighMixerControlMode)
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("工艺取消，准备复归"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
-                        this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessExecute.ProcessCancel;
+                        this.MixerRealTimeValueNotify.CurrentLowProcessConfig.ProcessExecute = SystemEnum.ProcessExecute.ProcessCancel;
                         if (this.mixerLowStation != null)
                         {
                             this.mixerLowStation.PCControlReset(false);
@@ -2271,7 +2272,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     }
                     else
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("取消工艺必须在工控状态下，本控状态下无法取消工艺"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                         return false;
@@ -2346,9 +2347,9 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 // LowMixerBatch batches collected. For example, with LowMixerBatch = 3 and two
                 // batches already in LowBatchList, a third discharge goes ahead; with three it
                 // waits.
-                if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessTypeEnum.HighDischarge)//工艺5是1号高混机密炼机排料
+                if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType == SystemEnum.ProcessTypeEnum.HighDischarge)//工艺5是1号高混机密炼机排料
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add("当前工艺是排料工艺，排料工艺执行动作判断");
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     //1 "当前工艺是排料工艺，无低混机，高混直接排料
@@ -2356,7 +2357,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     {
                         // Without a low mixer nothing downstream can block the discharge, so the
                         // step is written at once.
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add("当前工艺是排料工艺，无低混机，高混直接排料");
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         isHighDischarge = true;
@@ -2370,7 +2371,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             // batch.
                             if (string.IsNullOrWhiteSpace(this.CurrentLowProcessWorkOrder.FormulaNo))
                             {
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add("当前工艺是排料工艺，有低混机，低混工艺为空，高混排料准备");
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                                 isHighDischarge = true;                          
@@ -2378,7 +2379,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             //3 "当前工艺是排料工艺，低混机正在运行中 && 低混工艺工单 和 高混机工艺工单 配方相同, && 低混机未混炼满所要求的批次 ,高混机可以直接排料。
                             else if (this.CurrentProcessWorkOrder.FormulaNo == this.CurrentLowProcessWorkOrder.FormulaNo && this.CurrentLowProcessWorkOrder.LowBatchList.Count() < this.SystemSetting.LowMixerBatch)
                             {                       
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add("当前工艺是排料工艺，有低混机，高混排料满足条件(高混和低混配方一致且低混批次未到达)，高混排料准备");
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                                 
@@ -2387,7 +2388,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             }
                             else//否则写排料备妥信号，等低混机新批次开始的时候，复归完成再执行工艺，工艺排料
                             {
-                                this.arrLog = new System.Collections.ArrayList();
+                                this.arrLog = new ArrayList();
                                 this.arrLog.Add("当前工艺是排料工艺，有低混机，高混排料不满足条件(高混和低混不配方一致或低混批次未到达)，写排料备妥信号");
                                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                                 // Not cleared here; the step waits until the low mixer finishes or
@@ -2397,7 +2398,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                         }
                         else//低混机未运行
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add("当前工艺是排料工艺，有低混机，低混机未运行, 准备写排料备妥信号");
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                             // A low mixer that is not RUNNING never accepts a discharge directly,
@@ -2408,14 +2409,14 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("当前工艺不是排料工艺，工艺：{0}，准备写工艺参数", this.MixerRealTimeValueNotify.CurrentProcessConfig.Type));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     // Non-discharge steps are always written straight to the controller.
                     isHighDischarge = true;
                 }
             }
-            catch (System.Exception Ex)
+            catch (Exception Ex)
             {
                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.SoftWareRun);
             }
@@ -2440,7 +2441,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     // Rows follow list order, which GetWorkOrderProcess builds sorted by SN. Only
                     // the first three pending or running steps are shown; the rest are counted and
                     // skipped.
-                    foreach (var itemProcess in this.CurrentProcessWorkOrder.listProcessConfigModels.Where(ps => ps.ProcessStepState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessStepStateEnum.Default || ps.ProcessStepState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessStepStateEnum.Running))
+                    foreach (var itemProcess in this.CurrentProcessWorkOrder.listProcessConfigModels.Where(ps => ps.ProcessStepState == SystemEnum.ProcessStepStateEnum.Default || ps.ProcessStepState == SystemEnum.ProcessStepStateEnum.Running))
                     {
                         switch (i)
                         {
@@ -2486,7 +2487,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         {
             try
             {
-                this.arrLog = new System.Collections.ArrayList();
+                this.arrLog = new ArrayList();
                 this.arrLog.Add(string.Format("工单号{0}，批次号{1}，工艺当前步{2}", this.CurrentProcessWorkOrder.WorkOrderNo, this.CurrentProcessWorkOrder.CurrentBatch, this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType));
                 global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                 /*更新当前工艺状态完成*/
@@ -2496,7 +2497,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 // end the batch.
                 if (this.CurrentProcessIsEnd())
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("当前工艺是最后工艺，工艺结束初始化执行开始"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     /*步序结束*/
@@ -2510,7 +2511,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 }
                 else
                 {
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("当前步为不是工艺的最后一步"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                     /*步序未结束*/
@@ -2558,11 +2559,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 // The batch bookkeeping and the next write run off the calling thread. This
                 // handler is reached from station events, and the database calls here would
                 // otherwise block them.
-                System.Threading.Tasks.Task task = new System.Threading.Tasks.Task(() =>
+                Task task = new Task(() =>
                 {
                     try
                     {
-                        this.arrLog = new System.Collections.ArrayList();
+                        this.arrLog = new ArrayList();
                         this.arrLog.Add(string.Format("高混当前批次所有工艺完成"));
                         global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
 
@@ -2576,7 +2577,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             workOrderCompletionModel.WorkOrderNo = this.CurrentProcessWorkOrder.WorkOrderNo;
                             workOrderCompletionModel.Batch = this.CurrentProcessWorkOrder.CurrentBatch;
                             this.AddWorkOrderCompletion(workOrderCompletionModel);
-                            CustomModel.WorkOrderModel _workOrderModel = this.listWorkOrders.Where(ln => ln.LineNo == this.CurrentProcessWorkOrder.LineNo).FirstOrDefault<CustomModel.WorkOrderModel>();
+                            WorkOrderModel _workOrderModel = this.listWorkOrders.Where(ln => ln.LineNo == this.CurrentProcessWorkOrder.LineNo).FirstOrDefault();
                             if (_workOrderModel != null)
                             {
                                 _workOrderModel.CurrentProcessBatch = this.CurrentProcessWorkOrder.CurrentBatch;
@@ -2585,7 +2586,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             // yet done, so a restart picks up after the last completed batch.
                             var IsSucess = this.b_WorkOrder.UpdateWorkOrderFinishBatch(new AutoScale.Model.WorkOrderModel() { FinishBatchNum = this.CurrentProcessWorkOrder.CurrentBatch, WorkOrderNo = this.CurrentProcessWorkOrder.WorkOrderNo });
                         }
-                        catch (System.Exception Ex)
+                        catch (Exception Ex)
                         {
 
                             global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.DataBaseError);
@@ -2608,11 +2609,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                                     WorkOrderNo = this.CurrentProcessWorkOrder.WorkOrderNo
                                 });
                             }
-                            catch (System.Exception Ex)
+                            catch (Exception Ex)
                             {
                                 global::Common.Log.GetIns().WriteErrorLog(Ex, global::Common.Log.LogType.DataBaseError);
                             }
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("PC Ready 讯号 OFF 启动"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.Debug);
                             //向工控机设置复归
@@ -2663,26 +2664,26 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             {
                 // Only when the high mixer is RUNNING and held on its discharge step is the step
                 // written. Any other running step is left alone.
-                if (this.HighProcessRunningState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
+                if (this.HighProcessRunningState == SystemEnum.RunningState.RUNNING)
                 {//高混机当前在运行状态
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     this.arrLog.Add(string.Format("低混运行启动或低混工艺结束，高混运行中"));
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
 
                     //当前高混正在执行的工艺为工艺5是1号高混机密炼机排料
-                    if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.ProcessTypeEnum.HighDischarge && this.AlarmNotify.HWaitDischarge == true)
+                    if (this.MixerRealTimeValueNotify.CurrentProcessConfig.ProcessType == SystemEnum.ProcessTypeEnum.HighDischarge && this.AlarmNotify.HWaitDischarge == true)
                     {
                         // The flag only changes the log text. Both cases write the held discharge
                         // the same way.
                         if (isLowMixerEnd)
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("低混工艺结束，高混排料"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         }
                         else
                         {
-                            this.arrLog = new System.Collections.ArrayList();
+                            this.arrLog = new ArrayList();
                             this.arrLog.Add(string.Format("低混运行启动，高混排料"));
                             global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.HighProcessLogName);
                         }
@@ -2700,7 +2701,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 else//高混机当前在待机或其他状态
                 {
                     //低混机启动，高混什么也不做，低混什么也不做。
-                    this.arrLog = new System.Collections.ArrayList();
+                    this.arrLog = new ArrayList();
                     // When the high mixer is not running, the low mixer is reset so it does not
                     // keep waiting for a batch.
                     this.arrLog.Add(string.Format("低混运行启动或低混工艺结束，高混待机中，低混待机"));
@@ -2766,7 +2767,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// <summary>
         /// 更新高混启动时间
         /// </summary>
-        protected void OnMixerProcessStartParameter(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, CustomModel.WorkOrderModel currentProcessWorkOrder, OPC.AutoWeighingSystem.Business.PropertyUI.ProcessConfigNotify currentProcessConfig)
+        protected void OnMixerProcessStartParameter(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, WorkOrderModel currentProcessWorkOrder, ProcessConfigNotify currentProcessConfig)
         {
             try
             {
@@ -2809,7 +2810,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 listProcessTypeRecordModels.Add(processTypeRecordModel);
 
                 //低混机工艺段速度排除
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     // Speed is read from the high step shown on screen, not the parameter. This
                     // branch only runs for the high mixer, where both refer to the same object.
@@ -2847,7 +2848,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
         /// <summary>
         /// 更新高混机完成参数
         /// </summary>
-        protected void OnMixerProcessCompleteParameter(OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, CustomModel.ProcessConfigModel ProcessConfigModel)
+        protected void OnMixerProcessCompleteParameter(SystemEnum.HighProcessTypeEnum HighProcessTypeEnum, ProcessConfigModel ProcessConfigModel)
         {
             try
             {
@@ -2916,7 +2917,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                 listProcessTypeRecordModels.Add(processTypeRecordModel);
 
                 //低混机工艺段速度排除
-                if (HighProcessTypeEnum == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.HighProcessTypeEnum.HighProcess)
+                if (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess)
                 {
                     processTypeRecordModel = new AutoScale.Model.AWS.ProcessTypeRecordModel();
                     processTypeRecordModel.WorkOrderNo = ProcessConfigModel.WorkOrderNo;
@@ -2958,7 +2959,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             {
                 // Started once from the constructor and never stopped. It samples for as long as
                 // the application runs.
-                System.Threading.Tasks.Task task = new System.Threading.Tasks.Task(() =>
+                Task task = new Task(() =>
                 {
                     try
                     {
@@ -2970,11 +2971,11 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             {
                                 // Samples are only taken while the displayed state is RUNNING. A
                                 // disconnect (Error) or a pause pauses collection.
-                                if (this.HighProcessRunningState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
+                                if (this.HighProcessRunningState == SystemEnum.RunningState.RUNNING)
                                 {
                                     this.AddHighProcessDataCollection();
                                 }
-                                if (this.LowProcessRunningState == OPC.AutoWeighingSystem.Business.Common.SystemManage.SystemEnum.RunningState.RUNNING)
+                                if (this.LowProcessRunningState == SystemEnum.RunningState.RUNNING)
                                 {
                                     this.AddLowProcessDataCollection();
                                 }
@@ -2985,7 +2986,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             }
                             // One sample pair per mixer every 10 seconds (10 × 1000 ms). A
                             // 60-second step gives about six pairs.
-                            System.Threading.Thread.Sleep(10 * 1000);
+                            Thread.Sleep(10 * 1000);
                         }
                     }
                     catch (Exception Ex)
