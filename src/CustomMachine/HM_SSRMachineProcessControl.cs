@@ -733,7 +733,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     // Resumes after the last completed process batch. For example,
                     // CurrentProcessBatch 2 makes this batch 3. A new order with 0 starts at batch
                     // 1.
-                    this.CurrentProcessWorkOrder.CurrentBatch = wom.CurrentProcessBatch + 1; ;
+                    this.CurrentProcessWorkOrder.CurrentBatch = wom.CurrentProcessBatch + 1;
                     // Batch and FinishBatch both start at the order's finish target. Batch keeps
                     // that value for the state test in MixerProcessEnd, and FinishBatch may later
                     // be changed by UpdateWorkOrderBatch.
@@ -1453,7 +1453,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
             {
                 get
                 {
-                    return base.HighMixerPause; ;
+                    return base.HighMixerPause;
                 }
                 set
                 {
@@ -1727,7 +1727,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     // even if advancing fails.
                     this.OnMixerProcessCompleteParameter(HighProcessTypeEnum, ProcessConfigModel);
                     this.arrLog = new ArrayList();
-                    this.arrLog.Add("混合类型：" + ((int)HighProcessTypeEnum == 0 ? "高混" : "低混"));
+                    this.arrLog.Add("混合类型：" + (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess ? "高混" : "低混"));
                     this.arrLog.Add("工单号：" + ProcessConfigModel.WorkOrderNo);
                     this.arrLog.Add("批次：" + ProcessConfigModel.Batch);
                     this.arrLog.Add("顺序：" + ProcessConfigModel.SN);
@@ -1749,7 +1749,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                     global::Common.Log.GetIns().WriteReadmeLog(this.arrLog, global::Common.Log.LogType.FunctionProcess, this.LowProcessLogName);
                     this.OnMixerProcessCompleteParameter(HighProcessTypeEnum, ProcessConfigModel);
                     this.arrLog = new ArrayList();
-                    this.arrLog.Add("混合类型：" + ((int)HighProcessTypeEnum == 0 ? "高混" : "低混"));
+                    this.arrLog.Add("混合类型：" + (HighProcessTypeEnum == SystemEnum.HighProcessTypeEnum.HighProcess ? "高混" : "低混"));
                     this.arrLog.Add("工单号：" + ProcessConfigModel.WorkOrderNo);
                     this.arrLog.Add("批次：" + ProcessConfigModel.Batch);
                     this.arrLog.Add("顺序：" + ProcessConfigModel.SN);
@@ -2584,7 +2584,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomMachine
                             }
                             // The finished batch count is stored even when the work order is not
                             // yet done, so a restart picks up after the last completed batch.
-                            var IsSucess = this.b_WorkOrder.UpdateWorkOrderFinishBatch(new AutoScale.Model.WorkOrderModel() { FinishBatchNum = this.CurrentProcessWorkOrder.CurrentBatch, WorkOrderNo = this.CurrentProcessWorkOrder.WorkOrderNo });
+                            this.b_WorkOrder.UpdateWorkOrderFinishBatch(new AutoScale.Model.WorkOrderModel() { FinishBatchNum = this.CurrentProcessWorkOrder.CurrentBatch, WorkOrderNo = this.CurrentProcessWorkOrder.WorkOrderNo });
                         }
                         catch (Exception Ex)
                         {

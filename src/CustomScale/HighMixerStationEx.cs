@@ -225,10 +225,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                                             // MixingTime 12.345 with DecimalDigit 1 gives 123.45,
                                             // written as 123, and -1.25 with DecimalDigit 1 gives
                                             // -13.
-                                            itemWrites[i].Value = System.Math.Floor(CurrentProcessConfig.MixingTime * (decimal)System.Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
+                                            itemWrites[i].Value = Math.Floor(CurrentProcessConfig.MixingTime * (decimal)Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
                                             break;
                                         case "Temperature":
-                                            itemWrites[i].Value = System.Math.Floor(CurrentProcessConfig.Temperature * (decimal)System.Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
+                                            itemWrites[i].Value = Math.Floor(CurrentProcessConfig.Temperature * (decimal)Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
                                             break;
                                         case "Speed":
                                             itemWrites[i].Value = CurrentProcessConfig.HighLowSpeed;
@@ -260,10 +260,10 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                                             itemWrites[i].Value = CurrentProcessConfig.Type;
                                             break;
                                         case "MixingTime":
-                                            itemWrites[i].Value = System.Math.Floor(CurrentProcessConfig.MixingTime * (decimal)System.Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
+                                            itemWrites[i].Value = Math.Floor(CurrentProcessConfig.MixingTime * (decimal)Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
                                             break;
                                         case "Temperature":
-                                            itemWrites[i].Value = System.Math.Floor(CurrentProcessConfig.Temperature * (decimal)System.Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
+                                            itemWrites[i].Value = Math.Floor(CurrentProcessConfig.Temperature * (decimal)Math.Pow(10, IOPCGroupProcessParameter.DeviceGroup.ListItems[i].DecimalDigit));
                                             break;
                                         case "Condition":
                                             itemWrites[i].Value = CurrentProcessConfig.Condition;
@@ -936,7 +936,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                         // DecimalValue 1234 with DecimalDigit 1 gives 123.4. Two items with the
                         // same ClientHandle make Add throw; the error is logged and no event is
                         // raised.
-                        dItemValues.Add(value.ClientHandle, value.DecimalValue / System.Math.Pow(10, value.DecimalDigit));
+                        dItemValues.Add(value.ClientHandle, value.DecimalValue / Math.Pow(10, value.DecimalDigit));
                     }
                     UpdateProcessCompleteParameter(dItemValues);
                 }
@@ -1059,39 +1059,39 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
                                     // with DecimalDigit 1 becomes 123.4. If one item throws, the
                                     // error is logged and the rest of that notification is
                                     // skipped.
-                                    CurrentMixerRealTimeValueNotify.mixerRealTimeParameterNotify.Temperature = decimal.Parse((value.DecimalValue / System.Math.Pow(10, value.DecimalDigit)).ToString());
+                                    CurrentMixerRealTimeValueNotify.mixerRealTimeParameterNotify.Temperature = decimal.Parse((value.DecimalValue / Math.Pow(10, value.DecimalDigit)).ToString());
                                 }
                                 break;
                             case 2:
                                 if (value.ResultID && value.Quality.ToLower() == "good")
                                 {
-                                    CurrentMixerRealTimeValueNotify.mixerLowRealTimeParameterNotify.Temperature = decimal.Parse((value.DecimalValue / System.Math.Pow(10, value.DecimalDigit)).ToString());
+                                    CurrentMixerRealTimeValueNotify.mixerLowRealTimeParameterNotify.Temperature = decimal.Parse((value.DecimalValue / Math.Pow(10, value.DecimalDigit)).ToString());
                                 }
                                 break;
                             case 3:
                                 //电流匹配
                                 if (value.ResultID && value.Quality.ToLower() == "good")
                                 {
-                                    CurrentMixerRealTimeValueNotify.mixerRealTimeParameterNotify.Current = decimal.Parse((value.DecimalValue / System.Math.Pow(10, value.DecimalDigit)).ToString());
+                                    CurrentMixerRealTimeValueNotify.mixerRealTimeParameterNotify.Current = decimal.Parse((value.DecimalValue / Math.Pow(10, value.DecimalDigit)).ToString());
                                 }
                                 break;
                             case 4:
                                 if (value.ResultID && value.Quality.ToLower() == "good")
                                 {
-                                    CurrentMixerRealTimeValueNotify.mixerLowRealTimeParameterNotify.Current = decimal.Parse((value.DecimalValue / System.Math.Pow(10, value.DecimalDigit)).ToString());
+                                    CurrentMixerRealTimeValueNotify.mixerLowRealTimeParameterNotify.Current = decimal.Parse((value.DecimalValue / Math.Pow(10, value.DecimalDigit)).ToString());
                                 }
                                 break;
                             case 5:
                                 //时间匹配
                                 if (value.ResultID && value.Quality.ToLower() == "good")
                                 {
-                                    CurrentMixerRealTimeValueNotify.mixerRealTimeParameterNotify.Time = decimal.Parse((value.DecimalValue / System.Math.Pow(10, value.DecimalDigit)).ToString());
+                                    CurrentMixerRealTimeValueNotify.mixerRealTimeParameterNotify.Time = decimal.Parse((value.DecimalValue / Math.Pow(10, value.DecimalDigit)).ToString());
                                 }
                                 break;
                             case 6:
                                 if (value.ResultID && value.Quality.ToLower() == "good")
                                 {
-                                    CurrentMixerRealTimeValueNotify.mixerLowRealTimeParameterNotify.Time = decimal.Parse((value.DecimalValue / System.Math.Pow(10, value.DecimalDigit)).ToString());
+                                    CurrentMixerRealTimeValueNotify.mixerLowRealTimeParameterNotify.Time = decimal.Parse((value.DecimalValue / Math.Pow(10, value.DecimalDigit)).ToString());
                                 }
                                 break;
                         }
