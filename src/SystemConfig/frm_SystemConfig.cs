@@ -260,7 +260,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// After a write completes, the whole group is read back. The grid then shows what the
         /// controller now holds rather than what was typed.
         /// </summary>
-        void IOPCGroupIOConfigBanbury_AsyncWriteComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigBanbury_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
             GetSystemParameter("IOConfig_Banbury");
         }
@@ -269,7 +269,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// Copies a successful read into the Banbury list by ClientHandle and rebinds the grid. The
         /// group may raise this on a non-UI thread, so binding goes through SetDgvDataSource.
         /// </summary>
-        void IOPCGroupIOConfigBanbury_AsyncReadComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigBanbury_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {
@@ -281,16 +281,16 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 {
                     foreach (SystemConfig systemConfig in listIOConfigBanbury)
                     {
-                        foreach (DeviceServiceEx.Device.Item Item in ItemValues)
+                        foreach (Item item in ItemValues)
                         {
                             // A config with no matching item keeps its previous value; only the
                             // first matching item is used.
-                            if (systemConfig.ClientHandle == Item.ClientHandle)
+                            if (systemConfig.ClientHandle == item.ClientHandle)
                             {
                                 // The controller holds fixed-point integers, and dividing by
                                 // 10^DecimalDigit gives the displayed value. For example, raw 1234
                                 // with DecimalDigit 2 shows as 12.34.
-                                systemConfig.Value = Item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
+                                systemConfig.Value = item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
                                 break;
                             }
                         }
@@ -306,7 +306,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         #endregion
 
         #region 混合机参数
-        void IOPCGroupIOConfigHighLowMixer_AsyncWriteComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigHighLowMixer_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
             GetSystemParameter("IOConfig_HighLowMixer");
         }
@@ -314,7 +314,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// <summary>
         /// Same handling as the Banbury read, applied to the high/low mixer list.
         /// </summary>
-        void IOPCGroupIOConfigHighLowMixer_AsyncReadComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigHighLowMixer_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {
@@ -323,11 +323,11 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 {
                     foreach (SystemConfig systemConfig in listIOConfigHighLowMixer)
                     {
-                        foreach (DeviceServiceEx.Device.Item Item in ItemValues)
+                        foreach (Item item in ItemValues)
                         {
-                            if (systemConfig.ClientHandle == Item.ClientHandle)
+                            if (systemConfig.ClientHandle == item.ClientHandle)
                             {
-                                systemConfig.Value = Item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
+                                systemConfig.Value = item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
                                 break;
                             }
 
@@ -344,7 +344,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         #endregion
 
         #region 胶料秤系统参数
-        void IOPCGroupIOConfigRubber_AsyncWriteComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigRubber_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
             GetSystemParameter("IOConfig_Rubber");
         }
@@ -352,7 +352,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// <summary>
         /// Same handling as the Banbury read, applied to the rubber scale list.
         /// </summary>
-        void IOPCGroupIOConfigRubber_AsyncReadComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigRubber_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {
@@ -361,11 +361,11 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 {
                     foreach (SystemConfig systemConfig in listIOConfigRubber)
                     {
-                        foreach (DeviceServiceEx.Device.Item Item in ItemValues)
+                        foreach (Item item in ItemValues)
                         {
-                            if (systemConfig.ClientHandle == Item.ClientHandle)
+                            if (systemConfig.ClientHandle == item.ClientHandle)
                             {
-                                systemConfig.Value = Item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
+                                systemConfig.Value = item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
                                 break;
                             }
 
@@ -382,7 +382,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         #endregion
 
         #region 液料秤系统参数
-        void IOPCGroupIOConfigLiquid_AsyncWriteComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigLiquid_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
             GetSystemParameter("IOConfig_Liquid");
         }
@@ -390,7 +390,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// <summary>
         /// Same handling as the Banbury read, applied to the liquid scale list.
         /// </summary>
-        void IOPCGroupIOConfigLiquid_AsyncReadComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigLiquid_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {
@@ -399,11 +399,11 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 {
                     foreach (SystemConfig systemConfig in listIOConfigLiquid)
                     {
-                        foreach (DeviceServiceEx.Device.Item Item in ItemValues)
+                        foreach (Item item in ItemValues)
                         {
-                            if (systemConfig.ClientHandle == Item.ClientHandle)
+                            if (systemConfig.ClientHandle == item.ClientHandle)
                             {
-                                systemConfig.Value = Item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
+                                systemConfig.Value = item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
                                 break;
                             }
 
@@ -420,7 +420,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         #endregion
 
         #region 副料秤系统参数
-        void IOPCGroupIOConfigAssistant_AsyncWriteComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigAssistant_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
             GetSystemParameter("IOConfig_Assistant");
         }
@@ -428,7 +428,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// <summary>
         /// Same handling as the Banbury read, applied to the assistant scale list.
         /// </summary>
-        void IOPCGroupIOConfigAssistant_AsyncReadComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigAssistant_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {
@@ -437,11 +437,11 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 {
                     foreach (SystemConfig systemConfig in listIOConfigAssistant)
                     {
-                        foreach (DeviceServiceEx.Device.Item Item in ItemValues)
+                        foreach (Item item in ItemValues)
                         {
-                            if (systemConfig.ClientHandle == Item.ClientHandle)
+                            if (systemConfig.ClientHandle == item.ClientHandle)
                             {
-                                systemConfig.Value = Item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
+                                systemConfig.Value = item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
                                 break;
                             }
 
@@ -460,7 +460,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
 
         #region 主料秤系统参数
 
-        void IOPCGroupIOConfigMain_AsyncWriteComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigMain_AsyncWriteComplete(Item[] ItemValues, object requestHandle)
         {
 
             GetSystemParameter("IOConfig_Main");
@@ -469,7 +469,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// <summary>
         /// Same handling as the Banbury read, applied to the main scale list.
         /// </summary>
-        void IOPCGroupIOConfigMain_AsyncReadComplete(DeviceServiceEx.Device.Item[] ItemValues, object requestHandle)
+        void IOPCGroupIOConfigMain_AsyncReadComplete(Item[] ItemValues, object requestHandle)
         {
             try
             {
@@ -478,11 +478,11 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 {
                     foreach (SystemConfig systemConfig in listIOConfigMain)
                     {
-                        foreach (DeviceServiceEx.Device.Item Item in ItemValues)
+                        foreach (Item item in ItemValues)
                         {
-                            if (systemConfig.ClientHandle == Item.ClientHandle)
+                            if (systemConfig.ClientHandle == item.ClientHandle)
                             {
-                                systemConfig.Value = Item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
+                                systemConfig.Value = item.DecimalValue / Math.Pow(10, systemConfig.DecimalDigit);
                                 break;
                             }
 
@@ -659,7 +659,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// Builds one tab's row list from the channel's group definition, binds it, and starts the
         /// first read.
         /// </summary>
-        private void ShowConfig(DeviceServiceEx.Device.Channel<DeviceServiceEx.Device.Group<DeviceServiceEx.Device.Item>> channel, string groupName)
+        private void ShowConfig(Channel<Group<Item>> channel, string groupName)
         {
             try
             {
@@ -919,7 +919,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                             // Items without a matching row are written with whatever value they
                             // hold after this reset.
                             IOPCGroupIOConfigMain.ResetDeviceGroupValue();
-                            foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigMain.DeviceGroup.ListItems)
+                            foreach (Item item in IOPCGroupIOConfigMain.DeviceGroup.ListItems)
                             {
                                 foreach (DataGridViewRow dgvr in dgvM.Rows)
                                 {
@@ -975,7 +975,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         {
                             Items.Clear();
                             IOPCGroupIOConfigAssistant.ResetDeviceGroupValue();
-                            foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigAssistant.DeviceGroup.ListItems)
+                            foreach (Item item in IOPCGroupIOConfigAssistant.DeviceGroup.ListItems)
                             {
                                 foreach (DataGridViewRow dgvr in dgvA.Rows)
                                 {
@@ -1015,7 +1015,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         {
                             Items.Clear();
                             IOPCGroupIOConfigLiquid.ResetDeviceGroupValue();
-                            foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigLiquid.DeviceGroup.ListItems)
+                            foreach (Item item in IOPCGroupIOConfigLiquid.DeviceGroup.ListItems)
                             {
                                 foreach (DataGridViewRow dgvr in dgvL.Rows)
                                 {
@@ -1035,7 +1035,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         {
                             Items.Clear();
                             IOPCGroupIOConfigRubber.ResetDeviceGroupValue();
-                            foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigRubber.DeviceGroup.ListItems)
+                            foreach (Item item in IOPCGroupIOConfigRubber.DeviceGroup.ListItems)
                             {
                                 foreach (DataGridViewRow dgvr in dgvR.Rows)
                                 {
@@ -1053,7 +1053,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         {
                             Items.Clear();
                             IOPCGroupIOConfigBanbury.ResetDeviceGroupValue();
-                            foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigBanbury.DeviceGroup.ListItems)
+                            foreach (Item item in IOPCGroupIOConfigBanbury.DeviceGroup.ListItems)
                             {
                                 foreach (DataGridViewRow dgvr in dgvB.Rows)
                                 {
@@ -1071,7 +1071,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                         {
                             Items.Clear();
                             IOPCGroupIOConfigHighLowMixer.ResetDeviceGroupValue();
-                            foreach (DeviceServiceEx.Device.Item item in IOPCGroupIOConfigHighLowMixer.DeviceGroup.ListItems)
+                            foreach (Item item in IOPCGroupIOConfigHighLowMixer.DeviceGroup.ListItems)
                             {
                                 foreach (DataGridViewRow dgvr in dgvHighMixer.Rows)
                                 {
@@ -1256,8 +1256,7 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
         /// </summary>
         private void ChgLang(Control ctl, DataTable dt)
         {
-            string sname = string.Empty;
-            sname = ctl.Name;
+            string sname = ctl.Name;
             DataRow[] drs = dt.Select("ControlName='" + sname + "'");
             if (drs.Length > 0) ctl.Text = drs[0]["ControlText"].ToString();
             #region 在这里做所有属性处理
@@ -1267,24 +1266,24 @@ namespace OPC.AutoWeighingSystem.Business.SystemConfig
                 // get neither the line-break conversion nor header translation.
                 if (acl.GetType() == typeof(Label))
                 {
-                    sname = ((Label)acl).Name;
+                    sname = acl.Name;
                     drs = dt.Select("ControlName='" + sname + "'");
                     if (drs.Length > 0)
                     {
                         StringBuilder sb = new StringBuilder(drs[0]["ControlText"].ToString());
                         sb.Replace("\\r\\n", "\r\n");
-                        ((Label)acl).Text = sb.ToString();
+                        acl.Text = sb.ToString();
                     }
                 }
                 else if (acl.GetType() == typeof(Button))
                 {
-                    sname = ((Button)acl).Name;
+                    sname = acl.Name;
                     drs = dt.Select("ControlName='" + sname + "'");
                     if (drs.Length > 0)
                     {
                         StringBuilder sb = new StringBuilder(drs[0]["ControlText"].ToString());
                         sb.Replace("\\r\\n", "\r\n");
-                        ((Button)acl).Text = sb.ToString();
+                        acl.Text = sb.ToString();
                     }
                 }
                 else if (acl.GetType() == typeof(DataGridView))
