@@ -70,7 +70,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
 
         private IOPCGroup IOPCGroupProcessParameter = null;
 
-        private DeviceServiceEx.Dountdown DountdownProcessParameter = null;
+        private Dountdown DountdownProcessParameter = null;
 
         private bool isProcessWrite = true;
 
@@ -78,7 +78,7 @@ namespace OPC.AutoWeighingSystem.Business.CustomScale
 
         private IOPCGroup IOPCGroupPCControlReset = null;
 
-        private DeviceServiceEx.Dountdown DountdownPCControlReset = null;
+        private Dountdown DountdownPCControlReset = null;
 
         private bool isPCControlReset = true;
 
